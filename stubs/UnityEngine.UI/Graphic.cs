@@ -1,0 +1,52 @@
+// Stands in for Unity UI's drawn elements (Graphic, Text, Image): they hold what is set; nothing is drawn.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+        Material m_Material;
+        public virtual Material material { get => m_Material != null ? m_Material : (m_Material = new Material("Default UI Material")); set => m_Material = value; }
+        public bool raycastTarget = true;
+        public RectTransform rectTransform => GetComponent<RectTransform>();
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Text : MaskableGraphic
+    {
+        public string text = "";
+        public Font font { get; set; }
+        public int fontSize = 14;
+        public TextAnchor alignment;
+        public bool resizeTextForBestFit;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+
+        public Sprite sprite { get; set; }
+        Sprite m_OverrideSprite;
+        float m_FillAmount = 1f;
+        public Type type;
+        public bool preserveAspect;
+
+        public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : sprite; set => m_OverrideSprite = value; }
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+
+        public void SetNativeSize()
+        {
+            Sprite s = overrideSprite;
+            RectTransform rt = rectTransform;
+            if (s != null && rt != null)
+                rt.sizeDelta = new Vector2(s.rect.width, s.rect.height);
+        }
+    }
+}
