@@ -1,6 +1,4 @@
 using LannoLin.Controllers;
-using LannoLin.UIManager;
-using UI.Tween;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

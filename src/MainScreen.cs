@@ -95,7 +95,7 @@ public class MainScreen : MonoBehaviour
                 yield return 0;
             }
             Room curRoom = PhotonNetwork.CurrentRoom;
-            Hashtable mOutgoingHashtable = new Hashtable();
+            ExitGames.Client.Photon.Hashtable mOutgoingHashtable = new ExitGames.Client.Photon.Hashtable();
             // Absolute server time, e.g. Time 1000.0 plus a countdown of 5 gives StartTime 1005.0,
             // the same moment on every client.
             mOutgoingHashtable.Add("StartTime", PhotonNetwork.Time + PhotonSingleton<NetworkManager>.Instance.GamePlayCountdown);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LannoLin.RemoteConfiger;
 using Facebook.Unity;
 
 /// <summary>

@@ -1,0 +1,7 @@
+public enum GameMode
+{
+    Challenge,
+    Adventure,
+    TimeBase,
+    PieceBase
+}

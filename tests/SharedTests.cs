@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using LannoLin.Controllers;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SharedTests
+{
+    static Text Label(string name, string text)
+    {
+        Text label = new GameObject(name).AddComponent<Text>();
+        label.text = text;
+        return label;
+    }
+
+    [Fact]
+    public void LocalizedLabelsFollowTheLanguageSwitch()
+    {
+        Engine.Reset();
+        new GameObject("LocaleManager").AddComponent<LocaleManager>();
+        Text title = Label("title", "");
+        title.gameObject.AddComponent<LocaleText_uGUI>();
+        title.setTextWithID("txt_congratulations");
+        // The authored English text names the id; the key and value come from the caller.
+        Text again = Label("again", "Let's play again!");
+        again.gameObject.AddComponent<Locale_FormattedText>();
+        Text coins = Label("coins", "");
+        coins.gameObject.AddComponent<Locale_FormattedText>();
+        coins.setTextWithkey("txt_coins", "50");
+        Engine.Frame();
+        Assert.Equal("Congratulations!", title.text);
+        Assert.Equal("txt_congratulations", title.GetTextID());
+        Assert.Equal("50 Coins", coins.text);
+
+        Singleton<LocaleManager>.Instance.ChangeLocale("fr");
+        Assert.Equal("Félicitations !", title.text);
+        Assert.Equal("Rejouons !", again.text);
+        Assert.Equal("50 pièces", coins.text);
+        Assert.Equal("fr", Singleton<LocaleManager>.Instance.GetCurrentLocale().languageLocale);
+
+        // The choice is kept for the next start.
+        Engine.Reset();
+        PlayerPrefs.SetString("LastSelectedLanguage", "fr");
+        Assert.Equal("Impossible de rejouer", Singleton<LocaleManager>.Instance.GetTextFromID("txt_cantplayAgain"));
+    }
+
+    [Fact]
+    public void OpenScreenByNameAndGoBack()
+    {
+        Engine.Reset();
+        StackManager stack = new GameObject("UIManager").AddComponent<StackManager>();
+        List<string> seen = new List<string>();
+        Action<bool, string> onStatus = (spawned, name) => seen.Add((spawned ? "+" : "-") + name);
+        StackManager.OnScreenStatusUpdatedEvent += onStatus;
+        try
+        {
+            GameObject home = stack.SpawnUIScreen("LevelUpScreen", false);
+            home.SetActive(false);
+            GameObject shop = stack.SpawnUIScreen("LevelTournament_Loss", false, true);
+            Assert.Same(shop, StackManager.Instance.PeekScreen());
+            Assert.Equal("LevelTournament_Loss", shop.name);
+            Assert.Same(stack.UICanvas.transform, shop.transform.parent);
+
+            stack.OnBackButtonPressed(true);
+            Engine.Frame();
+            Assert.True(shop == null);
+            Assert.Same(home, stack.PeekScreen());
+            Assert.True(home.activeSelf);
+            Assert.Equal(new[] { "+LevelUpScreen", "+LevelTournament_Loss", "-LevelTournament_Loss" }, seen);
+        }
+        finally
+        {
+            StackManager.OnScreenStatusUpdatedEvent -= onStatus;
+        }
+    }
+
+    [Fact]
+    public void ToggleGameplayBackgroundAndEdges()
+    {
+        Engine.Reset();
+        bool background = GameplaySettingManager.isBackgroundEnabled, edges = GameplaySettingManager.isEdgesEnabled;
+        List<bool> seen = new List<bool>();
+        Action<bool> onBackground = seen.Add;
+        GameplaySettingManager.OnBackgroundStatusChangedEvent += onBackground;
+        try
+        {
+            GameplaySettingManager.ToggleBackgroundStatus();
+            GameplaySettingManager.ToggleEdgesStatus();
+            Assert.Equal(!background, GameplaySettingManager.isBackgroundEnabled);
+            Assert.Equal(!edges, GameplaySettingManager.isEdgesEnabled);
+            Assert.Equal(new[] { !background }, seen);
+            // Stored inverted, as the code writes it: enabled = 0.
+            Assert.Equal(background ? 1 : 0, PlayerPrefs.GetInt("isBackgroundEnabled"));
+            Assert.Equal(edges ? 1 : 0, PlayerPrefs.GetInt("isEdgesEnabled"));
+            GameplaySettingManager.ToggleBackgroundStatus();
+            Assert.Equal(background, GameplaySettingManager.isBackgroundEnabled);
+        }
+        finally
+        {
+            GameplaySettingManager.OnBackgroundStatusChangedEvent -= onBackground;
+        }
+    }
+
+    [Fact]
+    public void SpawnWithClearStackDestroysTheOldScreens()
+    {
+        Engine.Reset();
+        StackManager stack = new GameObject("UIManager").AddComponent<StackManager>();
+        GameObject first = stack.SpawnUIScreen("LevelUpScreen", false);
+        GameObject popup = stack.SpawnUIScreen("Purchase-Failed", true, true);
+        Engine.Frame();
+        Assert.True(first == null);
+        Assert.Same(popup, stack.PopScreeen());
+        Assert.Null(stack.PeekScreen());
+    }
+
+    [Fact]
+    public void InputComesBackAfterTheDelay()
+    {
+        Engine.Reset();
+        Singleton<InputController>.Instance.DisableInputForDelay(0.5f);
+        Assert.False(InputController.canInput);
+        Engine.RunSeconds(0.4f);
+        Assert.False(InputController.canInput);
+        Engine.RunSeconds(0.2f);
+        Assert.True(InputController.canInput);
+    }
+
+    [Fact]
+    public void ParseHelpersFallBackOnBadText()
+    {
+        Assert.Equal(12, "12".TryParseInt());
+        Assert.Equal(-1, "abc".TryParseInt(-1));
+        Assert.Equal(1, ExtentionMenthods.TryParseInt(null, 1));
+        Assert.Equal(0f, "x".TryParseFloat(0));
+        Assert.Equal(DateTime.MinValue, "not a date".TryParseDateTime(DateTime.MinValue));
+    }
+}
