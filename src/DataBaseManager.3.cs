@@ -8,8 +8,6 @@ using DG.Tweening;
 
 using GoogleMobileAds.Api;
 
-using Assets;
-using Assets.Scripts.Utilities;
 using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
 using System.Collections.Generic;
@@ -17,10 +15,8 @@ using System;
 using System.Xml.Linq;
 using Amazon.Runtime;
 using Amazon.CognitoIdentity;
-using Assets.Scripts;
 using System.Linq;
 using Facebook.Unity;
-using AffordableStoreOffer;
 using UnityEngine.Purchasing;
 using System.Text;
 
@@ -33,7 +29,6 @@ using Photon.Pun;
 using Photon.Realtime;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
-using EvriNex.Utilities;
 
 #if UNITY_INSTANT_GAMES
 using FBInstant = Facebook.Unity.FBInstant;

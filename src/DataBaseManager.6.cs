@@ -183,7 +183,7 @@ public partial class DataBaseManager : MonoBehaviour
 				UpdateItemRequest request = new UpdateItemRequest {
 					TableName = "jigsaw_userprofile",
 					Key = new Dictionary<string, AttributeValue> {
-						{ "Unique_Id", new AttributeValue { S = UniqueId } }
+						{ "UniqueId", new AttributeValue { S = UniqueId } }
 					},
 					UpdateExpression = "ADD #a :val",
 					ExpressionAttributeNames = new Dictionary<string, string> {
@@ -319,7 +319,7 @@ public partial class DataBaseManager : MonoBehaviour
 				UpdateItemRequest request = new UpdateItemRequest {
 					TableName = "jigsaw_userprofile",
 					Key = new Dictionary<string, AttributeValue> {
-						{ "Unique_Id", new AttributeValue { S = UniqueId } }
+						{ "UniqueId", new AttributeValue { S = UniqueId } }
 					},
 					UpdateExpression = "SET #a = :val",
 					ExpressionAttributeNames = new Dictionary<string, string> {
@@ -350,7 +350,7 @@ public partial class DataBaseManager : MonoBehaviour
 				UpdateItemRequest request = new UpdateItemRequest {
 					TableName = "jigsaw_userprofile",
 					Key = new Dictionary<string, AttributeValue> {
-						{ "Unique_Id", new AttributeValue { S = UniqueId } }
+						{ "UniqueId", new AttributeValue { S = UniqueId } }
 					},
 					UpdateExpression = "ADD #a :val",
 					ExpressionAttributeNames = new Dictionary<string, string> {

@@ -395,4 +395,149 @@ public partial class DataBaseManager : MonoBehaviour
 
 
     #endregion     
+
+    #region Cloud set-up
+    public static DataBaseManager Instance;
+
+    const string IdentityPoolId = "us-east-1:00000000-0000-0000-0000-000000000000";
+    static readonly RegionEndpoint Region = RegionEndpoint.USEast1;
+    public string S3BucketName = "jigsaw-puzzle-content";
+    public string UserTableName = "jigsaw_userprofile";
+    public string UserPurchaseTableName = "jigsaw_userpurchase";
+
+    CognitoAWSCredentials credentials;
+    AmazonDynamoDBClient _client;
+    UnityDynamoDBContext Context;
+    AmazonS3Client S3Client;
+
+    public string UniqueId;
+    public int isLocalTestDevice = -1;
+    public Action OnUpdateProfileResponse;
+    public Action OnGetUserDataException;
+    public string exceptionFromDateDiff;
+    public string UpdateDateString;
+    public bool isNativeShareBannerConstantFetched;
+    public string levelTournamentExcludeVersion = string.Empty;
+    public List<UserProfileData> lstProfileData = new List<UserProfileData>();
+    public List<WeeklyTournamentWorldPlayerDetails> lstWeeklyTournamentSlotList = new List<WeeklyTournamentWorldPlayerDetails>();
+    public List<WeeklyTournament> lstWeeklyTournamentEvents = new List<WeeklyTournament>();
+    public List<OtherPlayerProfileData> OtherPlayerProfileDataList = new List<OtherPlayerProfileData>();
+    public List<LevelTournamentDetails> lstLevelTournamentEvents = new List<LevelTournamentDetails>();
+    // "Syncing" overlay shown while a purchase is with the store.
+    public GameObject commonSync;
+
+    public enum RequestStatus { Success, Exception }
+
+    void Awake()
+    {
+        Instance = this;
+        commonSync.SetActive(false);
+        UniqueId = PlayerPrefs.GetString("UserUniqueId", string.Empty);
+        credentials = new CognitoAWSCredentials(IdentityPoolId, Region);
+        // The endpoint comes from the AWS_ENDPOINT_URL setting when it is set.
+        _client = new AmazonDynamoDBClient(credentials, Region);
+        Context = new UnityDynamoDBContext(_client);
+        S3Client = new AmazonS3Client(credentials, new AmazonS3Config { RegionEndpoint = Region, ForcePathStyle = true });
+    }
+
+    // A new install gets its id and inserts its record, a known one loads and merges it; then the cloud constants are read.
+    void Start()
+    {
+        GetUserDetails(UniqueId);
+        GetAllConstantsValues();
+    }
+
+    public bool IsInternetAvailable()
+    {
+        return Application.internetReachability != NetworkReachability.NotReachable;
+    }
+
+    public void FetchUserCognitoId(Action<RequestStatus> callback)
+    {
+        UniqueId = credentials.GetIdentityId();
+        PlayerPrefs.SetString("UserUniqueId", UniqueId);
+        callback(RequestStatus.Success);
+    }
+
+    // The next fetch gets a new identity.
+    public void RemoveCognitoId()
+    {
+        credentials.ClearIdentityCache();
+    }
+
+    // "us-east-1:3f2a9c1e-..." gives "3f2a9c1e".
+    public string GetShortUniqueId()
+    {
+        return UniqueId.Substring(UniqueId.IndexOf(':') + 1).Split('-')[0];
+    }
+
+    public void EnableCommonSync(bool active, float seconds)
+    {
+        commonSync.SetActive(active);
+        Invoke("HideCommonSync", seconds);
+    }
+
+    public void DisableCommonSync(bool active)
+    {
+        CancelInvoke("HideCommonSync");
+        commonSync.SetActive(active);
+    }
+
+    void HideCommonSync()
+    {
+        DisableCommonSync(false);
+    }
+
+    // The synced account's downloaded images are read again under its id.
+    public void UserDownloadImageListFromDatabase(string uniqueId, bool isFromLoggedInStatus, bool isFromSync)
+    {
+        PlayerPrefs.SetString("UploadImageUniqueId", uniqueId);
+        DiscoveryScreenManager.Instance.ReadDownloadImageDataAfterSync(isSync: isFromSync);
+    }
+
+    // The synced account's level-tournament retries come back from its profile.
+    public void GetEventDataOnSync(string uniqueId)
+    {
+        QueryRequest request = new QueryRequest
+        {
+            TableName = UserTableName,
+            KeyConditionExpression = "UniqueId = :v_id",
+            ExpressionAttributeValues = new Dictionary<string, AttributeValue> { { ":v_id", new AttributeValue { S = uniqueId } } },
+            ProjectionExpression = "Level_7_Tournament_Retries"
+        };
+        _client.QueryAsync(request, (result) =>
+        {
+            if (result.Exception == null && result.Response.Items.Count > 0 && result.Response.Items[0].ContainsKey("Level_7_Tournament_Retries"))
+            {
+                PlayerPrefs.SetInt("TournamentRetries", int.Parse(result.Response.Items[0]["Level_7_Tournament_Retries"].N));
+            }
+        });
+    }
+
+    // Images past the ten shipped ones come from the bucket, one after another, for the current slot.
+    public void DownLoadMultiplayerPuzzleImage()
+    {
+        int image = Singleton<DataManagerScript>.Instance.multiPlayerImages.Count + 1;
+        if (image > Singleton<DataManagerScript>.Instance.numberOfImagesNeedToDownload)
+        {
+            PlayerPrefs.SetInt("IsImageDownloaded", 1);
+            return;
+        }
+        S3Client.GetObjectAsync(S3BucketName, "MultiplayerImages/" + PlayerPrefs.GetInt("MultiplayerImageSlot", 0) + "/MultiPlayer_" + image + ".jpg", (result) =>
+        {
+            if (result.Exception == null)
+            {
+                System.IO.MemoryStream bytes = new System.IO.MemoryStream();
+                result.Response.ResponseStream.CopyTo(bytes);
+                Texture2D texture = new Texture2D(4, 4, TextureFormat.RGBA32, false);
+                texture.LoadImage(bytes.ToArray());
+                Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                sprite.name = "MultiPlayer_" + image;
+                Singleton<DataManagerScript>.Instance.multiPlayerImages.Add(sprite);
+                PlayerPrefs.SetInt("CurrentlyDownloadedMultiplayerImage", image);
+                DownLoadMultiplayerPuzzleImage();
+            }
+        });
+    }
+    #endregion
 };

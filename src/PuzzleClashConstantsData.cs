@@ -1,0 +1,5 @@
+public class PuzzleClashConstantsData
+{
+    public string ConstantName;
+    public string ConstantValue;
+}
