@@ -25,6 +25,7 @@ public class GamePlayBGManager : MonoBehaviour
 		// The list is filled from the profile, then cleared and rebuilt from the groups below. The
 		// final order is: unlocked VIP entries (only while a subscription is available), then
 		// unlocked non-VIP entries, then locked coin entries, then locked ticket entries.
+		backgroundDetails.Clear ();
 		backgroundDetails.AddRange (UserProfile.Instance.BGDetails);
 
 		for(int i=0;i<UserProfile.Instance.BGDetails.Count;i++){
@@ -141,7 +142,7 @@ public class GamePlayBGManager : MonoBehaviour
 											// as in use.
 											foreach (Transform t in bgContent.transform.parent) {
 												if (t != bgContent && t != backgroundTemplate.transform) {
-													backgroundDetails [int.Parse (t.name.Split ('_') [1]) - 1].isBackgroundInUse = false;
+													backgroundDetails [backgroundDetails.FindIndex (o => o.backgroundId.TryParseInt (0) == int.Parse (t.name.Split ('_') [1]))].isBackgroundInUse = false;
 													t.transform.Find ("border_a").gameObject.SetActive (false);
 												}
 											}
@@ -253,7 +254,7 @@ public class GamePlayBGManager : MonoBehaviour
 
 											foreach (Transform t in bgContent.transform.parent) {
 												if (t != bgContent && t != backgroundTemplate.transform) {
-													backgroundDetails [int.Parse (t.name.Split ('_') [1]) - 1].isBackgroundInUse = false;
+													backgroundDetails [backgroundDetails.FindIndex (o => o.backgroundId.TryParseInt (0) == int.Parse (t.name.Split ('_') [1]))].isBackgroundInUse = false;
 													t.transform.Find ("border_a").gameObject.SetActive (false);
 												}
 											}
@@ -295,7 +296,7 @@ public class GamePlayBGManager : MonoBehaviour
 
 											foreach (Transform t in bgContent.transform.parent) {
 												if (t != bgContent && t != backgroundTemplate.transform) {
-													backgroundDetails [int.Parse (t.name.Split ('_') [1]) - 1].isBackgroundInUse = false;
+													backgroundDetails [backgroundDetails.FindIndex (o => o.backgroundId.TryParseInt (0) == int.Parse (t.name.Split ('_') [1]))].isBackgroundInUse = false;
 													t.transform.Find ("border_a").gameObject.SetActive (false);
 												}
 											}
@@ -391,7 +392,7 @@ public class GamePlayBGManager : MonoBehaviour
 
 												foreach (Transform t in bgContent.transform.parent) {
 													if (t != bgContent && t != backgroundTemplate.transform) {
-														backgroundDetails [int.Parse (t.name.Split ('_') [1]) - 1].isBackgroundInUse = false;
+														backgroundDetails [backgroundDetails.FindIndex (o => o.backgroundId.TryParseInt (0) == int.Parse (t.name.Split ('_') [1]))].isBackgroundInUse = false;
 														t.transform.Find ("border_a").gameObject.SetActive (false);
 													}
 												}
@@ -434,7 +435,7 @@ public class GamePlayBGManager : MonoBehaviour
 
 							foreach (Transform t in bgContent.transform.parent) {
 								if (t != bgContent && t != backgroundTemplate.transform) {
-									backgroundDetails [int.Parse (t.name.Split ('_') [1]) - 1].isBackgroundInUse = false;
+									backgroundDetails [backgroundDetails.FindIndex (o => o.backgroundId.TryParseInt (0) == int.Parse (t.name.Split ('_') [1]))].isBackgroundInUse = false;
 									t.transform.Find ("border_a").gameObject.SetActive (false);
 								}
 							}

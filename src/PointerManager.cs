@@ -235,9 +235,8 @@ public class PointerManager : Singleton<PointerManager>, IDragHandler, IPointerD
                         }
   
                         if (closest != -2) {
-                            // Unlike the portrait branch, this comparison uses "<", so the next
-                            // item is chosen when the boundary item is the nearer one.
-                            if (closest >= 0 && childCount > 1 && closest < childCount && Mathf.Abs(GamePlay.Instance.scrollContainer.GetChild(closest).GetComponent<RectTransform>().anchoredPosition.y - localCursor.y) < Mathf.Abs(GamePlay.Instance.scrollContainer.GetChild(closest + 1).GetComponent<RectTransform>().anchoredPosition.y - localCursor.y)) {
+                            // As in the portrait branch, the nearer of the two items is chosen.
+                            if (closest >= 0 && childCount > 1 && closest < childCount && Mathf.Abs(GamePlay.Instance.scrollContainer.GetChild(closest).GetComponent<RectTransform>().anchoredPosition.y - localCursor.y) > Mathf.Abs(GamePlay.Instance.scrollContainer.GetChild(closest + 1).GetComponent<RectTransform>().anchoredPosition.y - localCursor.y)) {
                                 pickObjRectTrans = GamePlay.Instance.scrollContainer.GetChild(closest + 1).GetComponent<RectTransform>();
                             }
                             else {

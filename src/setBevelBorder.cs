@@ -24,10 +24,12 @@ public class setBevelBorder : MonoBehaviour
         // The border starts hidden on every enable and shows only once an orientation other than
         // LandscapeLeft is handled.
         GetComponent<Image>().enabled = false;
+        OrientationDetector.OnOrientationChanged += HandleOnOrientationChanged;
     }
 
     void OnDisable()
     {
+        OrientationDetector.OnOrientationChanged -= HandleOnOrientationChanged;
     }
 
     public void HandleOnOrientationChanged(ScreenOrientation obj)

@@ -1,0 +1,5 @@
+public enum VirtualCurrency
+{
+    Coin,
+    Ticket
+}
