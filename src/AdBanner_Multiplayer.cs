@@ -48,10 +48,8 @@ public class AdBanner_Multiplayer : MonoBehaviour
 	
 	private void SetPosition()
 	{
-		if (Singleton<AdMobController_Banner>.Instance.isShowBannerCalled)
+		if (Singleton<AdMobController_Banner>.Instance.isShowBannerCalled && !positionSet)
 		{
-			// The non-stretched branch adds 100 on each call, so a second SetPosition before a
-			// reset moves the panel 200 up.
 			positionSet = true;
 			if (isStretched)
 			{

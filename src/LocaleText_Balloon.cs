@@ -34,6 +34,7 @@ public class LocaleText_Balloon : MonoBehaviour
 
     void Awake()
     {
+        LocaleManager_Balloon.init();
         textFontSize = textFontSize == 0 ? GetComponent<TextMesh>().fontSize : textFontSize;
     }
 

@@ -90,7 +90,7 @@ namespace LannoLin.Controllers
 
         public void HideLoadingHintScreen()
         {
-
+            loadingHintScreen.SetActive(false);
         }
 
         public void ShowLoadingScreen()
@@ -110,7 +110,7 @@ namespace LannoLin.Controllers
 
         public void HideLoadingScreen()
         {
-
+            loadingScreen.SetActive(false);
         }
 
         public void QuitGame(float delay)
