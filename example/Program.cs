@@ -1,0 +1,112 @@
+// The start: registers the two scenes as objects holding the game's components, loads scene 0,
+// runs frames and turns each typed line into a user action. It decides no game rule.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+static class Program
+{
+    static void Main()
+    {
+        Engine.RegisterScene(0, "Menu", Scenes.Menu);
+        Engine.RegisterScene(1, "Match", Scenes.Match);
+        SceneManager.LoadScene(0);
+        Engine.RunSeconds(2f);
+        Console.WriteLine("ready: tap <Component> <Method> [args], type <Component> <field> <text>, pointer down|drag|up <x> <y> [object], pause, resume, wait <seconds>, screen, quit");
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0 || w[0].StartsWith("#")) continue;
+            if (w[0] == "quit") break;
+            try { Do(w); } catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }
+            Engine.Run(3);
+        }
+        Engine.Shutdown();
+    }
+
+    static void Do(string[] w)
+    {
+        switch (w[0])
+        {
+            case "wait": Engine.RunSeconds(float.Parse(w[1])); break;
+            case "screen": Print(); break;
+            case "pause": Engine.SendApplicationPause(true); break;
+            case "resume": Engine.SendApplicationPause(false); break;
+            case "tap": Tap(Find(w[1]), w[2], w.Skip(3).ToArray()); break;
+            case "type":
+                var c = Find(w[1]);
+                var field = (InputField)Member(c, w[2]);
+                field.text = string.Join(" ", w.Skip(3));
+                field.onValueChanged.Invoke(field.text);
+                field.onEndEdit.Invoke(field.text);
+                break;
+            case "pointer":
+                var data = new PointerEventData(EventSystem.current) { position = new Vector2(float.Parse(w[2]), float.Parse(w[3])) };
+                var hit = w.Length > 4 ? GameObject.Find(w[4]) : null;
+                data.pointerPressRaycast.gameObject = hit;
+                data.pointerCurrentRaycast.gameObject = hit;
+                data.dragging = w[1] == "drag";
+                foreach (var h in Engine.AllObjects.SelectMany(o => o.GetComponents<MonoBehaviour>()).Where(m => m.isActiveAndEnabled).ToArray())
+                {
+                    if (w[1] == "down" && h is IPointerDownHandler d) d.OnPointerDown(data);
+                    if (w[1] == "drag" && h is IDragHandler g) g.OnDrag(data);
+                    if (w[1] == "up" && h is IPointerUpHandler u) u.OnPointerUp(data);
+                }
+                break;
+            default: Console.WriteLine("? " + w[0]); break;
+        }
+    }
+
+    static Component Find(string type)
+    {
+        return Engine.AllObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Component>())
+            .FirstOrDefault(c => c.GetType().Name == type) ?? throw new Exception("no active " + type);
+    }
+
+    static object Member(object target, string name)
+    {
+        const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+        var f = target.GetType().GetField(name, any);
+        return f != null ? f.GetValue(target) : target.GetType().GetProperty(name, any).GetValue(target);
+    }
+
+    static void Tap(Component target, string name, string[] args)
+    {
+        var m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+            .First(x => x.Name == name && x.GetParameters().Length == args.Length);
+        var p = m.GetParameters();
+        object[] values = new object[args.Length];
+        for (int i = 0; i < args.Length; i++)
+        {
+            Type t = p[i].ParameterType;
+            if (t.IsEnum) values[i] = Enum.Parse(t, args[i]);
+            else if (t == typeof(GameObject)) values[i] = GameObject.Find(args[i]);
+            else if (typeof(Component).IsAssignableFrom(t)) values[i] = GameObject.Find(args[i]).GetComponent(t);
+            else values[i] = Convert.ChangeType(args[i], t, System.Globalization.CultureInfo.InvariantCulture);
+        }
+        var r = m.Invoke(target, values);
+        if (r is System.Collections.IEnumerator e) ((MonoBehaviour)target).StartCoroutine(e);
+    }
+
+    static void Print()
+    {
+        foreach (var o in Engine.AllObjects.Where(o => o.activeInHierarchy && o.transform.parent == null)) Print(o.transform, 0);
+    }
+
+    static void Print(Transform t, int depth)
+    {
+        if (!t.gameObject.activeSelf) return;
+        var text = t.GetComponent<Text>();
+        var image = t.GetComponent<Image>();
+        string what = text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : "";
+        if (image != null && image.sprite != null) what += " [" + image.sprite.name + "]";
+        var names = t.GetComponents<MonoBehaviour>().Select(c => c.GetType().Name).Where(n => n != "Text" && n != "Image").ToArray();
+        Console.WriteLine(new string(' ', depth * 2) + t.name + (names.Length > 0 ? " (" + string.Join(", ", names) + ")" : "") + what);
+        foreach (Transform c in t) Print(c, depth + 1);
+    }
+}
