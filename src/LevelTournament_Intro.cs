@@ -99,12 +99,10 @@ public class LevelTournament_Intro : MonoBehaviour
             {
                 if (currentActiveRewardLevel == levelNumbers[i])
                 {
-                    // rewards[i] is indexed by the position in levelNumbers, not by the reward
-                    // that first gave that level.
-                    SetLevelReward(rewards[i].rewardId, levelNumbers[i], true);
+                    SetLevelReward(rewards.Find(r => r.rewardLevel == levelNumbers[i]).rewardId, levelNumbers[i], true);
                     continue;
                 }
-                SetLevelReward(rewards[i].rewardId, levelNumbers[i], false);
+                SetLevelReward(rewards.Find(r => r.rewardLevel == levelNumbers[i]).rewardId, levelNumbers[i], false);
             }
 
             List<GameObject> activeChilds = new List<GameObject>();

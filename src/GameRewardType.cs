@@ -1,0 +1,8 @@
+// Names are matched with reward strings and with the reward objects' names.
+public enum GameRewardType
+{
+    coin,
+    ticket,
+    xp,
+    morecoins
+}

@@ -1,0 +1,6 @@
+public enum PuzzleStatus
+{
+    NotStarted,
+    InProgress,
+    Completed
+}

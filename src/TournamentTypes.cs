@@ -1,0 +1,5 @@
+public enum TournamentTypes
+{
+    Level_7,
+    Level_15
+}
