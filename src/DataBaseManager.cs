@@ -540,4 +540,113 @@ public partial class DataBaseManager : MonoBehaviour
         });
     }
     #endregion
+
+    #region Discovery
+    public string DiscoveryCategoryTableName = "jigsaw_discovery_category";
+    public string DiscoveryImageTableName = "jigsaw_discovery_images";
+
+    // Every category; the open All-puzzles grid gets a tile for each.
+    public void GetDiscoveryAllCategoryOnAllCategoryTab()
+    {
+        _client.ScanAsync(new ScanRequest { TableName = DiscoveryCategoryTableName }, (result) =>
+        {
+            if (result.Exception == null)
+            {
+                DiscoveryScreenManager.Instance.discoveryAllCategoryList.Clear();
+                DiscoveryScreenManager.Instance.DiscoveryCountryCategoryList.Clear();
+                foreach (Dictionary<string, AttributeValue> item in result.Response.Items)
+                {
+                    DiscoveryCategory category = ToDiscoveryCategory(item);
+                    DiscoveryScreenManager.Instance.discoveryAllCategoryList.Add(category);
+                    if (category.CategoryType == "Special")
+                    {
+                        DiscoveryScreenManager.Instance.DiscoveryCountryCategoryList.Add(category);
+                    }
+                }
+                if (ALLPuzzleContent.Instance != null)
+                {
+                    ALLPuzzleContent.Instance.SetAllPuzzleData();
+                }
+            }
+        });
+    }
+
+    static DiscoveryCategory ToDiscoveryCategory(Dictionary<string, AttributeValue> item)
+    {
+        Func<string, string> text = (key) => item.ContainsKey(key) ? item[key].S : string.Empty;
+        return new DiscoveryCategory { CategoryId = text("CategoryId"), CategoryName = text("CategoryName"), PhotoId = text("PhotoId"), CategoryType = text("CategoryType"), CategoryUpdateDate = text("CategoryUpdateDate") };
+    }
+
+    // The tapped category's images, all at once, into DiscoveryScreenManager.discoveryALLDataImageList.
+    public void GetCategoryAllData(string categoryId, string categoryName, string categoryType, bool isNextPage, string lastPhotoId, string screenName, int pageNumber, int pageSize)
+    {
+        QueryRequest request = new QueryRequest
+        {
+            TableName = DiscoveryImageTableName,
+            KeyConditionExpression = "CategoryId = :v_id",
+            ExpressionAttributeValues = new Dictionary<string, AttributeValue> { { ":v_id", new AttributeValue { S = categoryId } } }
+        };
+        _client.QueryAsync(request, (result) =>
+        {
+            if (result.Exception == null)
+            {
+                DiscoveryScreenManager.Instance.discoveryALLDataImageList.Clear();
+                foreach (Dictionary<string, AttributeValue> item in result.Response.Items)
+                {
+                    DiscoveryCategory image = ToDiscoveryCategory(item);
+                    image.CategoryName = categoryName;
+                    image.CategoryType = categoryType;
+                    DiscoveryScreenManager.Instance.discoveryALLDataImageList.Add(image);
+                }
+            }
+        });
+    }
+
+    // A category thumbnail (or image) from the bucket, kept on the device and shown on its grid tile.
+    public void DownLoadBucketData(string categoryName, string photoId, string imageName, string categoryId, bool thumbnail)
+    {
+        DownloadDiscoveryFile(categoryId + (thumbnail ? "/Thumbnail/" : "/") + photoId + ".jpg", (sprite) =>
+        {
+            sprite.name = imageName;
+            if (ALLPuzzleContent.Instance != null)
+            {
+                ALLPuzzleContent.Instance.GetImageFromBucket(categoryName, categoryId, sprite);
+            }
+        });
+    }
+
+    // Bucket "Discovery/<path>" to persistentDataPath/Discovery/<path>, stored byte-reversed (as the readers undo it).
+    public void DownloadDiscoveryFile(string path, Action<Sprite> onLoaded)
+    {
+        S3Client.GetObjectAsync(S3BucketName, "Discovery/" + path, (result) =>
+        {
+            if (result.Exception == null)
+            {
+                System.IO.MemoryStream bytes = new System.IO.MemoryStream();
+                result.Response.ResponseStream.CopyTo(bytes);
+                string file = Application.persistentDataPath + "/Discovery/" + path;
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+                byte[] reversed = bytes.ToArray();
+                Array.Reverse(reversed);
+                System.IO.File.WriteAllBytes(file, reversed);
+                onLoaded(DiscoveryScreenManager.CreateSprite(bytes.ToArray()));
+            }
+        });
+    }
+
+    public void DownloadLocalizationFile()
+    {
+        S3Client.GetObjectAsync(S3BucketName, "CategoryLocalization.xml", (result) =>
+        {
+            if (result.Exception == null)
+            {
+                using (System.IO.FileStream file = System.IO.File.Create(Application.persistentDataPath + "/CategoryLocalization.xml"))
+                {
+                    result.Response.ResponseStream.CopyTo(file);
+                }
+                DiscoveryLocalization.Init(XMLParser.ParseXML("CategoryLocalization.xml", XMLParser.FileLocation.PersistantResource, true));
+            }
+        });
+    }
+    #endregion
 };
