@@ -1,0 +1,7 @@
+public enum AWSUpdateProfile
+{
+    None,
+    All,
+    SpentCoins,
+    SpentTickets
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class AdvertIdController : Singleton<AdvertIdController>
+{
+    public string AdvertisingId;
+
+    void Awake()
+    {
+        Application.RequestAdvertisingIdentifierAsync((string advertisingId, bool trackingEnabled, string error) =>
+        {
+            AdvertisingId = advertisingId;
+        });
+    }
+}

@@ -1,0 +1,6 @@
+public class AvatarDetails
+{
+    public string avatarId;
+    public bool isAvatarUnlocked;
+    public bool isAvatarInUse;
+}

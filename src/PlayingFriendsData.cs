@@ -1,0 +1,5 @@
+public class PlayingFriendsData
+{
+    public string Id;
+    public UserProfileData ProfileData;
+}
