@@ -1,0 +1,23 @@
+// Stands in for ExitGames.Client.Photon.Hashtable (Photon's property table): a Dictionary that enumerates as DictionaryEntry and reads null for missing keys.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace ExitGames.Client.Photon
+{
+    public class Hashtable : Dictionary<object, object>
+    {
+        public new object this[object key]
+        {
+            get { object value; TryGetValue(key, out value); return value; }
+            set { base[key] = value; }
+        }
+
+        public new IEnumerator<DictionaryEntry> GetEnumerator()
+        {
+            foreach (KeyValuePair<object, object> pair in (Dictionary<object, object>)this)
+            {
+                yield return new DictionaryEntry(pair.Key, pair.Value);
+            }
+        }
+    }
+}
