@@ -1,0 +1,6 @@
+public class GooglePurchaseReceipt
+{
+    public string orderId;
+    public string purchaseToken;
+    public string signature;
+}

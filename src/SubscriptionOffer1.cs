@@ -1,0 +1,4 @@
+public class SubscriptionOffer1
+{
+    public static bool shouldAllowBackbutton;
+}
