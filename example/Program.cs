@@ -16,7 +16,7 @@ static class Program
         Engine.RegisterScene(1, "Match", Scenes.Match);
         SceneManager.LoadScene(0);
         Engine.RunSeconds(2f);
-        Console.WriteLine("ready: tap <Component> <Method> [args], type <Component> <field> <text>, pointer down|drag|up <x> <y> [object], pause, resume, wait <seconds>, screen, quit");
+        Console.WriteLine("ready: tap <Component> <Method> [args], type <Component> <field> <text>, pointer down|drag|up <x> <y> [object], rival <name>, pause, resume, wait <seconds>, screen, quit");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -35,6 +35,7 @@ static class Program
         {
             case "wait": Engine.RunSeconds(float.Parse(w[1])); break;
             case "screen": Print(); break;
+            case "rival": Photon.Pun.PhotonNetwork.SimulatePlayerEntered(w[1]); break;
             case "pause": Engine.SendApplicationPause(true); break;
             case "resume": Engine.SendApplicationPause(false); break;
             case "tap": Tap(Find(w[1]), w[2], w.Skip(3).ToArray()); break;
@@ -45,20 +46,47 @@ static class Program
                 field.onValueChanged.Invoke(field.text);
                 field.onEndEdit.Invoke(field.text);
                 break;
-            case "pointer":
-                var data = new PointerEventData(EventSystem.current) { position = new Vector2(float.Parse(w[2]), float.Parse(w[3])) };
-                var hit = w.Length > 4 ? GameObject.Find(w[4]) : null;
-                data.pointerPressRaycast.gameObject = hit;
-                data.pointerCurrentRaycast.gameObject = hit;
-                data.dragging = w[1] == "drag";
-                foreach (var h in Engine.AllObjects.SelectMany(o => o.GetComponents<MonoBehaviour>()).Where(m => m.isActiveAndEnabled).ToArray())
-                {
-                    if (w[1] == "down" && h is IPointerDownHandler d) d.OnPointerDown(data);
-                    if (w[1] == "drag" && h is IDragHandler g) g.OnDrag(data);
-                    if (w[1] == "up" && h is IPointerUpHandler u) u.OnPointerUp(data);
-                }
-                break;
+            case "pointer": Pointer(w[1], new Vector2(float.Parse(w[2]), float.Parse(w[3])), w.Length > 4 ? GameObject.Find(w[4]) : null); break;
             default: Console.WriteLine("? " + w[0]); break;
+        }
+    }
+
+    // One touch as the EventSystem delivers it: each event goes to the nearest object up from the
+    // touched one that handles it; a drag begins on the first move after the press.
+    static PointerEventData touch;
+
+    static void Pointer(string phase, Vector2 at, GameObject over)
+    {
+        Input.mousePosition = at;
+        if (phase == "down") touch = new PointerEventData(EventSystem.current) { position = at, pressPosition = at };
+        touch.delta = at - touch.position;
+        touch.position = at;
+        touch.pointerCurrentRaycast.gameObject = over;
+        if (phase == "down")
+        {
+            touch.pointerPressRaycast.gameObject = over;
+            Send<IPointerDownHandler>(over, h => h.OnPointerDown(touch));
+        }
+        else if (phase == "drag")
+        {
+            if (!touch.dragging) Send<IBeginDragHandler>(touch.pointerPressRaycast.gameObject, h => h.OnBeginDrag(touch));
+            touch.dragging = true;
+            Send<IDragHandler>(touch.pointerPressRaycast.gameObject, h => h.OnDrag(touch));
+        }
+        else
+        {
+            Send<IPointerUpHandler>(touch.pointerPressRaycast.gameObject, h => h.OnPointerUp(touch));
+            if (touch.dragging) Send<IEndDragHandler>(touch.pointerPressRaycast.gameObject, h => h.OnEndDrag(touch));
+        }
+    }
+
+    static void Send<T>(GameObject target, Action<T> call)
+    {
+        for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
+        {
+            T[] handlers = t.GetComponents<MonoBehaviour>().Where(m => m.isActiveAndEnabled).OfType<T>().ToArray();
+            foreach (T h in handlers) call(h);
+            if (handlers.Length > 0) return;
         }
     }
 

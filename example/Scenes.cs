@@ -15,6 +15,7 @@ static class Scenes
             managers.AddComponent<DataBaseManager>();
             managers.AddComponent<DiscoveryScreenManager>();
             managers.AddComponent<InAppDataManager>();
+            managers.AddComponent<appsFlyerManager>();
             managers.AddComponent<FirebaseController>();
             managers.AddComponent<Messaging>();
             managers.AddComponent<SessionManager>();
