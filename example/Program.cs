@@ -16,7 +16,7 @@ static class Program
         Engine.RegisterScene(1, "Match", Scenes.Match);
         SceneManager.LoadScene(0);
         Engine.RunSeconds(2f);
-        Console.WriteLine("ready: tap <Component> <Method> [args], type <Component> <field> <text>, pointer down|drag|up <x> <y> [object], rival <name>, pause, resume, wait <seconds>, screen, quit");
+        Console.WriteLine("ready: tap <Component> <Method> [args], type <Component> <text>, pointer down|drag|up <x> <y> [object], rival <name>, pause, resume, wait <seconds>, screen, quit");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -41,8 +41,8 @@ static class Program
             case "tap": Tap(Find(w[1]), w[2], w.Skip(3).ToArray()); break;
             case "type":
                 var c = Find(w[1]);
-                var field = (InputField)Member(c, w[2]);
-                field.text = string.Join(" ", w.Skip(3));
+                var field = c.GetComponent<InputField>();
+                field.text = string.Join(" ", w.Skip(2));
                 field.onValueChanged.Invoke(field.text);
                 field.onEndEdit.Invoke(field.text);
                 break;
@@ -94,13 +94,6 @@ static class Program
     {
         return Engine.AllObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Component>())
             .FirstOrDefault(c => c.GetType().Name == type) ?? throw new Exception("no active " + type);
-    }
-
-    static object Member(object target, string name)
-    {
-        const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-        var f = target.GetType().GetField(name, any);
-        return f != null ? f.GetValue(target) : target.GetType().GetProperty(name, any).GetValue(target);
     }
 
     static void Tap(Component target, string name, string[] args)

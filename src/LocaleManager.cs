@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Holds the string table of the chosen language (Resources "Localization/&lt;code&gt;", entries
-/// &lt;string name="id"&gt;text&lt;/string&gt;). The choice is kept in PlayerPrefs "LastSelectedLanguage".
+/// &lt;string name="id"&gt;text&lt;/string&gt;). The choice is kept in PlayerPrefs "LastSelectedLanguage" as the
+/// LocaleManager_Balloon.Locales number, so both managers share one language.
 /// </summary>
 public class LocaleManager : Singleton<LocaleManager>
 {
@@ -18,12 +19,12 @@ public class LocaleManager : Singleton<LocaleManager>
 
     void Awake()
     {
-        ChangeLocale(PlayerPrefs.GetString("LastSelectedLanguage", DefaultLanguage));
+        ChangeLocale(((LocaleManager_Balloon.Locales)PlayerPrefs.GetInt("LastSelectedLanguage", 0)).ToString().ToLower());
     }
 
     public void ChangeLocale(string languageCode)
     {
-        PlayerPrefs.SetString("LastSelectedLanguage", languageCode);
+        PlayerPrefs.SetInt("LastSelectedLanguage", (int)Enum.Parse(typeof(LocaleManager_Balloon.Locales), languageCode, true));
         currentLocale = new Locale(languageCode);
         xDocLocale = LoadTable(languageCode);
         if (OnLocaleChangedEvent != null)

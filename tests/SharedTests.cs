@@ -41,7 +41,7 @@ public class SharedTests
 
         // The choice is kept for the next start.
         Engine.Reset();
-        PlayerPrefs.SetString("LastSelectedLanguage", "fr");
+        PlayerPrefs.SetInt("LastSelectedLanguage", (int)LocaleManager_Balloon.Locales.FR);
         Assert.Equal("Impossible de rejouer", Singleton<LocaleManager>.Instance.GetTextFromID("txt_cantplayAgain"));
     }
 
