@@ -98,7 +98,8 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var o in objects.ToArray()) if (o.transform.parent == null) DestroyNow(o);
+            // OnDisable/OnDestroy may make new objects (a singleton's) while others go: destroy those too.
+            while (objects.Find(o => o.transform.parent == null) is GameObject root) DestroyNow(root);
             objects.Clear(); components.Clear(); routines.Clear(); invokes.Clear(); toDestroy.Clear();
             while (posted.TryDequeue(out _)) { }
             lock (tracked) { tracked.Clear(); slow.Clear(); }
