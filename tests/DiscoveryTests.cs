@@ -67,7 +67,7 @@ public class DiscoveryTests : IDisposable
         Engine.Reset();
         InputController.canInput = true;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", install);
-        PlayerPrefs.SetString("LastSelectedLanguage", language);
+        PlayerPrefs.SetInt("LastSelectedLanguage", (int)Enum.Parse<LocaleManager_Balloon.Locales>(language, true));
         new GameObject("UserProfile").AddComponent<UserProfile>();
         new GameObject("DiscoveryScreenManager").AddComponent<DiscoveryScreenManager>();
         StackManager stack = new GameObject("UIManager").AddComponent<StackManager>();
