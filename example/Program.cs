@@ -1,6 +1,7 @@
 // The start: registers the two scenes as objects holding the game's components, loads scene 0,
 // runs frames and turns each typed line into a user action. It decides no game rule.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -16,7 +17,8 @@ static class Program
         Engine.RegisterScene(1, "Match", Scenes.Match);
         SceneManager.LoadScene(0);
         Engine.RunSeconds(2f);
-        Console.WriteLine("ready: tap <Component> <Method> [args], type <Component> <text>, pointer down|drag|up <x> <y> [object], rival <name>, pause, resume, wait <seconds>, screen, quit");
+        Console.WriteLine("ready: tap <Component|object> <Method> [args], type <Component|object> <text>, pointer down|drag|up <x> <y> [object], rival <name> | rival <key> <value>, "
+            + "token <t>, push <json>, visible <object>, online, offline, camera allow|deny, rotate, pause, resume, wait <seconds>, screen, quit");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -35,18 +37,32 @@ static class Program
         {
             case "wait": Engine.RunSeconds(float.Parse(w[1])); break;
             case "screen": Print(); break;
-            case "rival": Photon.Pun.PhotonNetwork.SimulatePlayerEntered(w[1]); break;
+            case "rival":
+                if (w.Length == 2) rival = Photon.Pun.PhotonNetwork.SimulatePlayerEntered(w[1]);
+                else rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { w[1], string.Join(" ", w.Skip(2)) } });
+                break;
             case "pause": Engine.SendApplicationPause(true); break;
             case "resume": Engine.SendApplicationPause(false); break;
             case "tap": Tap(Find(w[1]), w[2], w.Skip(3).ToArray()); break;
             case "type":
-                var c = Find(w[1]);
-                var field = c.GetComponent<InputField>();
+                object o = Find(w[1]);
+                var field = (o as Component ?? ((GameObject)o).transform).GetComponent<InputField>();
                 field.text = string.Join(" ", w.Skip(2));
                 field.onValueChanged.Invoke(field.text);
                 field.onEndEdit.Invoke(field.text);
                 break;
             case "pointer": Pointer(w[1], new Vector2(float.Parse(w[2]), float.Parse(w[3])), w.Length > 4 ? GameObject.Find(w[4]) : null); break;
+            // The device and the OS: a push token or message, a renderer coming into view, the network, the camera permission, the device turned.
+            case "token": Firebase.Messaging.FirebaseMessaging.RaiseTokenReceived(w[1]); break;
+            case "push": Firebase.Messaging.FirebaseMessaging.RaiseMessageReceived(new Dictionary<string, string> { { "data", string.Join(" ", w.Skip(1)) } }); break;
+            case "visible":
+                foreach (var m in GameObject.Find(w[1]).GetComponents<MonoBehaviour>())
+                    m.GetType().GetMethod("OnBecameVisible", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(m, null);
+                break;
+            case "online": Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; break;
+            case "offline": Application.internetReachability = NetworkReachability.NotReachable; break;
+            case "camera": NativeCamera.answer = w[1] == "allow" ? NativeCamera.Permission.Granted : NativeCamera.Permission.Denied; break;
+            case "rotate": (Screen.width, Screen.height) = (Screen.height, Screen.width); break;
             default: Console.WriteLine("? " + w[0]); break;
         }
     }
@@ -54,6 +70,7 @@ static class Program
     // One touch as the EventSystem delivers it: each event goes to the nearest object up from the
     // touched one that handles it; a drag begins on the first move after the press.
     static PointerEventData touch;
+    static Photon.Realtime.Player rival;
 
     static void Pointer(string phase, Vector2 at, GameObject over)
     {
@@ -77,6 +94,7 @@ static class Program
         {
             Send<IPointerUpHandler>(touch.pointerPressRaycast.gameObject, h => h.OnPointerUp(touch));
             if (touch.dragging) Send<IEndDragHandler>(touch.pointerPressRaycast.gameObject, h => h.OnEndDrag(touch));
+            else if (over == touch.pointerPressRaycast.gameObject) Send<IPointerClickHandler>(over, h => h.OnPointerClick(touch));
         }
     }
 
@@ -90,22 +108,24 @@ static class Program
         }
     }
 
-    static Component Find(string type)
+    // The active component of that type, else the object of that name (a button may call SetActive on a hidden one).
+    static object Find(string name)
     {
-        return Engine.AllObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Component>())
-            .FirstOrDefault(c => c.GetType().Name == type) ?? throw new Exception("no active " + type);
+        return (object)Engine.AllObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == name)
+            ?? Engine.AllObjects.FirstOrDefault(o => o.name == name) ?? throw new Exception("no " + name);
     }
 
-    static void Tap(Component target, string name, string[] args)
+    static void Tap(object target, string name, string[] args)
     {
         var m = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-            .First(x => x.Name == name && x.GetParameters().Length == args.Length);
+            .First(x => x.Name == name && x.GetParameters().Count(q => !q.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length);
         var p = m.GetParameters();
-        object[] values = new object[args.Length];
+        object[] values = p.Select(q => q.HasDefaultValue ? q.DefaultValue : null).ToArray();
         for (int i = 0; i < args.Length; i++)
         {
             Type t = p[i].ParameterType;
-            if (t.IsEnum) values[i] = Enum.Parse(t, args[i]);
+            if (args[i] == "\"\"") values[i] = "";
+            else if (t.IsEnum) values[i] = Enum.Parse(t, args[i]);
             else if (t == typeof(GameObject)) values[i] = GameObject.Find(args[i]);
             else if (typeof(Component).IsAssignableFrom(t)) values[i] = GameObject.Find(args[i]).GetComponent(t);
             else values[i] = Convert.ChangeType(args[i], t, System.Globalization.CultureInfo.InvariantCulture);
@@ -125,7 +145,15 @@ static class Program
         var text = t.GetComponent<Text>();
         var image = t.GetComponent<Image>();
         string what = text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : "";
+        // Where a touch reaches it: objects under a pointer handler show their screen point.
+        for (Transform p = t; p != null; p = p.parent)
+        {
+            if (!p.GetComponents<MonoBehaviour>().Any(m => m is IEventSystemHandler)) continue;
+            what += " @" + Math.Round(t.position.x) + "," + Math.Round(t.position.y) + (t.localEulerAngles.z != 0 ? " turned " + t.localEulerAngles.z : "");
+            break;
+        }
         if (image != null && image.sprite != null) what += " [" + image.sprite.name + "]";
+        if (image != null && !image.enabled) what += " (image off)";
         var names = t.GetComponents<MonoBehaviour>().Select(c => c.GetType().Name).Where(n => n != "Text" && n != "Image").ToArray();
         Console.WriteLine(new string(' ', depth * 2) + t.name + (names.Length > 0 ? " (" + string.Join(", ", names) + ")" : "") + what);
         foreach (Transform c in t) Print(c, depth + 1);

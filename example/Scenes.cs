@@ -1,6 +1,7 @@
 // The game's two build scenes as the host makes them: objects holding the game's own components.
 using LannoLin.Controllers;
 using UnityEngine;
+using UnityEngine.UI;
 
 static class Scenes
 {
@@ -31,12 +32,28 @@ static class Scenes
         Screen<GameCurrencyTicket>(canvas, "Tickets");
         Screen<ChestBoxModuleDemo>(canvas, "ChestBoxes");
         StackManager.Instance.PushScreen(Screen<EpisodeScreen>(canvas, "EpisodeScreen").gameObject);
+        Screen<DiscoveryScreen>(canvas, "DiscoveryScreen");
+        // The All-puzzles grid over the discovery screen; its tile template holds the parts the grid finds by name.
+        ALLPuzzleScreen all = Screen<ALLPuzzleScreen>(canvas, "ALLPuzzleScreen");
+        GameObject tile = Screen<ALLPuzzleContent>(all, "AllPuzzleContent").Template.gameObject;
+        tile.SetActive(false);
+        tile.AddComponent<AllPuzzleCheckobjVisible>();
+        tile.AddComponent<ImageDetails>();
+        foreach (string part in new[] { "txt-image-name", "img_photo", "Img-bg" })
+        {
+            GameObject child = new GameObject(part, typeof(RectTransform), part.StartsWith("txt") ? typeof(Text) : typeof(Image));
+            child.transform.SetParent(tile.transform, false);
+            child.SetActive(part != "img_photo");
+        }
+        StackManager.Instance.PushScreen(all.gameObject);
     }
 
     // Scene 1: the multiplayer match; ReadXml builds the puzzle from the room's settings.
     public static void Match()
     {
         Canvas canvas = UICanvas();
+        // The scene hands in its own background for the board, so the board goes with the scene.
+        Singleton<DataManagerScript>.Instance.backGround = canvas.transform;
         Screen<GamePlaySounds>(canvas, "GamePlaySounds");
         StackManager.Instance.SpawnUIScreen("EpisodeScreen", false);
         StackManager.Instance.SpawnUIScreen("opponentFindScreen", false, true);
@@ -50,10 +67,10 @@ static class Scenes
         return canvas.GetComponent<Canvas>();
     }
 
-    static T Screen<T>(Canvas canvas, string name) where T : Component
+    static T Screen<T>(Component parent, string name) where T : Component
     {
         GameObject screen = new GameObject(name, typeof(RectTransform));
-        screen.transform.SetParent(canvas.transform, false);
+        screen.transform.SetParent(parent.transform, false);
         return screen.AddComponent<T>();
     }
 }

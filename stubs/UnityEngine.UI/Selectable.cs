@@ -5,10 +5,13 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour
+    // A control takes the press and release itself, so they don't reach handlers further up.
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         public bool interactable = true;
         public virtual bool IsInteractable() => interactable;
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler
