@@ -144,7 +144,8 @@ static class Program
         if (!t.gameObject.activeSelf) return;
         var text = t.GetComponent<Text>();
         var image = t.GetComponent<Image>();
-        string what = text != null && !string.IsNullOrEmpty(text.text) ? " \"" + text.text + "\"" : "";
+        string shown = text != null ? text.text : t.GetComponent<TextMesh>()?.text;
+        string what = !string.IsNullOrEmpty(shown) ? " \"" + shown + "\"" : "";
         // Where a touch reaches it: objects under a pointer handler show their screen point.
         for (Transform p = t; p != null; p = p.parent)
         {

@@ -31,6 +31,15 @@ static class Scenes
         Screen<GameCurrency>(canvas, "Coins");
         Screen<GameCurrencyTicket>(canvas, "Tickets");
         Screen<ChestBoxModuleDemo>(canvas, "ChestBoxes");
+        // Two labels as the menu scene sets them up: a formatted uGUI text and a 3D balloon text.
+        Locale_FormattedText coins = Screen<Text>(canvas, "CoinsLabel").gameObject.AddComponent<Locale_FormattedText>();
+        coins.txtID = "txt_coins";
+        coins.key = "###";
+        coins.value = "50";
+        GameObject balloon = Screen<TextMesh>(canvas, "PlayBalloon").gameObject;
+        balloon.SetActive(false);
+        balloon.AddComponent<LocaleText_Balloon>().TxtID = "txt_play";
+        balloon.SetActive(true);
         StackManager.Instance.PushScreen(Screen<EpisodeScreen>(canvas, "EpisodeScreen").gameObject);
         Screen<DiscoveryScreen>(canvas, "DiscoveryScreen");
         // The All-puzzles grid over the discovery screen; its tile template holds the parts the grid finds by name.
