@@ -24,13 +24,11 @@ public class AudioReplaceManager : Singleton<AudioReplaceManager>
     void Awake()
     {
         DontDestroyOnLoad(gameObject);
+        Soundpath = Soundpath + Application.productName + "/";
     }
 
     private void OnEnable()
     {
-        // Appends the product name each time OnEnable runs, so the URL only has the intended shape
-        // on the first enable; disabling and re-enabling extends it again.
-        Soundpath = Soundpath + Application.productName + "/";
         // Cached replacements are reloaded only in debug builds; release builds never touch the
         // Sounds folder here.
         if (Debug.isDebugBuild)

@@ -100,6 +100,7 @@ public partial class DataBaseManager : MonoBehaviour
                             UserProfile.Instance.userData.LongestStreak = UserProfileData.LongestStreak;
                             UserProfile.Instance.userData.MatchPlayed = UserProfileData.MatchPlayed;
                             UserProfile.Instance.userData.PieceModeWins = UserProfileData.PieceModeWins;
+                            UserProfile.Instance.userData.TimeModeWins = UserProfileData.TimeModeWins;
                             UserProfile.Instance.userData.WinStrike = UserProfileData.WinStrike;
                             UserProfile.Instance.userData.TotalPlayedTime = UserProfileData.TotalPlayedTime;
                             UserProfile.Instance.userData.TotalAdSeen = UserProfileData.TotalAdSeen;
@@ -257,6 +258,7 @@ public partial class DataBaseManager : MonoBehaviour
                             UserProfile.Instance.userData.LongestStreak = UserProfileData.LongestStreak;
                             UserProfile.Instance.userData.MatchPlayed = UserProfileData.MatchPlayed;
                             UserProfile.Instance.userData.PieceModeWins = UserProfileData.PieceModeWins;
+                            UserProfile.Instance.userData.TimeModeWins = UserProfileData.TimeModeWins;
                             UserProfile.Instance.userData.WinStrike = UserProfileData.WinStrike;
                             UserProfile.Instance.userData.TotalPlayedTime = UserProfileData.TotalPlayedTime;
                             UserProfile.Instance.userData.TotalAdSeen = UserProfileData.TotalAdSeen;
@@ -440,6 +442,7 @@ public partial class DataBaseManager : MonoBehaviour
                             UserProfile.Instance.userData.LongestStreak = UserProfileData.LongestStreak;
                             UserProfile.Instance.userData.MatchPlayed = UserProfileData.MatchPlayed;
                             UserProfile.Instance.userData.PieceModeWins = UserProfileData.PieceModeWins;
+                            UserProfile.Instance.userData.TimeModeWins = UserProfileData.TimeModeWins;
                             UserProfile.Instance.userData.WinStrike = UserProfileData.WinStrike;
                             UserProfile.Instance.userData.TotalPlayedTime = UserProfileData.TotalPlayedTime;
                             UserProfile.Instance.userData.TotalAdSeen = UserProfileData.TotalAdSeen;

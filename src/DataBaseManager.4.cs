@@ -184,19 +184,19 @@ public partial class DataBaseManager : MonoBehaviour
             lstWeeklyTournamentEvents.Add(item);
         }
 
-        string rewardStr = lstWeeklyTournamentEvents[0].BrassReward + ";" +
-      lstWeeklyTournamentEvents[0].BronzeReward + ";" +
-      lstWeeklyTournamentEvents[0].SilverReward + ";" +
-      lstWeeklyTournamentEvents[0].GoldReward + ";" +
-      lstWeeklyTournamentEvents[0].PlatinumReward + ";" +
-      lstWeeklyTournamentEvents[0].AmethystReward + ";" +
-      lstWeeklyTournamentEvents[0].SapphireReward + ";" +
-      lstWeeklyTournamentEvents[0].EmeraldReward + ";" +
-      lstWeeklyTournamentEvents[0].RubyReward + ";" +
-      lstWeeklyTournamentEvents[0].DiamondReward;
+        string rewardStr = item.BrassReward + ";" +
+      item.BronzeReward + ";" +
+      item.SilverReward + ";" +
+      item.GoldReward + ";" +
+      item.PlatinumReward + ";" +
+      item.AmethystReward + ";" +
+      item.SapphireReward + ";" +
+      item.EmeraldReward + ";" +
+      item.RubyReward + ";" +
+      item.DiamondReward;
         PlayerPrefs.SetString("WeeklyCompetitionReaward", rewardStr);
         WeeklyTournament item1 = new WeeklyTournament();
-        item1 = lstWeeklyTournamentEvents[0];
+        item1 = item;
         if (!string.IsNullOrEmpty(item1.RewardWorld) && !string.IsNullOrEmpty(item1.DiamondReward))
         {
             CheckForWeeklyTournamentSlotEntry(new QueryRequest(), null, item1, true);

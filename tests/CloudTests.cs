@@ -35,7 +35,7 @@ public class CloudTests : IDisposable
     static Dictionary<string, AttributeValue> Profile(string id, int rank, int xp = 0) => new Dictionary<string, AttributeValue>
     {
         { "UniqueId", new AttributeValue(id) }, { "UserRank", N(rank) }, { "currentLevelAchievedExPoints", N(xp) },
-        { "CoinBalance", N(700) }, { "CoinsToAdd", N(50) }, { "UnlockAvtarId", new AttributeValue("1") }, { "AvtarId", N(1) }
+        { "CoinBalance", N(700) }, { "CoinsToAdd", N(50) }, { "UnlockAvtarId", new AttributeValue("1") }, { "AvtarId", N(1) }, { "TimeModeWins", N(4) }
     };
 
     // The game's start on a fresh install (or a known one): the profile, then DataBaseManager, whose Start sets the sync going.
@@ -78,6 +78,7 @@ public class CloudTests : IDisposable
         StartGame(ahead);
         Assert.Equal(5, UserProfile.Instance.userData.UserRank);
         Assert.Equal(750, UserProfile.Instance.userData.CoinBalance);
+        Assert.Equal(4, UserProfile.Instance.userData.TimeModeWins);
         Assert.Equal("750", Item(ahead)["CoinBalance"].N);
         Assert.Equal("0", Item(ahead)["CoinsToAdd"].N);
 

@@ -34,6 +34,12 @@ public class MiscTests
         Assert.Equal("Replaced sounds are : \npuzzle_piece_Drag-->drag_test", panel.replaceText.text);
         Assert.True(panel.replaceButton.interactable);
         Assert.True(File.Exists(Application.persistentDataPath + "/Sounds/drag_test.wav"));
+        // After a disable/enable of the manager a second replace asks the same folder.
+        GameObject managerObject = Singleton<AudioReplaceManager>.Instance.gameObject;
+        managerObject.SetActive(false); managerObject.SetActive(true);
+        panel.StartReplace();
+        Engine.RunUntilIdle();
+        Assert.Equal("Replaced sounds are : \npuzzle_piece_Drag-->drag_test", panel.replaceText.text);
 
         // Next start: a release build (Debug.isDebugBuild false) does not reload the cache on enable.
         Engine.Reset();

@@ -157,6 +157,14 @@ public class TournamentTests : IDisposable
         Assert.Equal("120", Slot(start, db.UniqueId)["Score"].N);
         Assert.Equal(120, PlayerPrefs.GetInt("Weekly_TournamentTotalScore"));
 
+        // A new week in the same session: the week reset, then a new scan (as at the start) joins the new week.
+        id = NewId(); start = Start(id, -1);
+        Clear("jigsaw_weeklytournament", "TournamentId"); PutWeekly(id, start, Time(6));
+        Singleton<WeeklyTournamentController>.Instance.ResetWeeklyTournamentData();
+        db.GetWeeklyTournamentDetailsHelper(null);
+        Engine.RunUntilIdle();
+        Assert.Equal(start, PlayerPrefs.GetString("Weekly_TournamentStartTime"));
+
         // Scored on another device meanwhile: the next start resumes with the slot's score, without a new scan.
         Clear("jigsaw_weeklytournament", "TournamentId");
         PutSlot(start, db.UniqueId, 150, "Brass_" + id);
