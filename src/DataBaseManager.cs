@@ -529,9 +529,7 @@ public partial class DataBaseManager : MonoBehaviour
             {
                 System.IO.MemoryStream bytes = new System.IO.MemoryStream();
                 result.Response.ResponseStream.CopyTo(bytes);
-                Texture2D texture = new Texture2D(4, 4, TextureFormat.RGBA32, false);
-                texture.LoadImage(bytes.ToArray());
-                Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                Sprite sprite = DiscoveryScreenManager.CreateSprite(bytes.ToArray());
                 sprite.name = "MultiPlayer_" + image;
                 Singleton<DataManagerScript>.Instance.multiPlayerImages.Add(sprite);
                 PlayerPrefs.SetInt("CurrentlyDownloadedMultiplayerImage", image);
