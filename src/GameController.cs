@@ -3,14 +3,16 @@ using ExitGames.Client.Photon;
 using Photon.Pun;
 using Photon.Realtime;
 using UnityEngine;
+using LannoLin.Controllers;
 
 /// <summary>
-/// State of the current match: puzzle size, the opponent, the wins, and the rematch messages
-/// the two players send through their player properties.
+/// State of the current match: puzzle size, the opponent, the wins, and the finish and rematch
+/// messages the two players send through their player properties.
 /// </summary>
 public class GameController : PhotonSingleton<GameController>
 {
     const string RematchMessageKey = "RematchMessage";
+    const string GameCompleteKey = "GameComplete";
 
     public static event Action<string> OnRematchMessageReceived;
     public static event Action OnPlayerInfoUpdate;
@@ -51,6 +53,27 @@ public class GameController : PhotonSingleton<GameController>
         PhotonNetwork.LocalPlayer.SetCustomProperties(message);
     }
 
+    /// <summary>
+    /// Ends the match on this board: won when this player fixed the last piece (the rival is told
+    /// this player's win count), lost when the rival's finish came first. Opens the end screen.
+    /// </summary>
+    public void EndMatch(bool won)
+    {
+        GamePlay.Instance.gameComplete = true;
+        GamePlay.Instance.StopHint();
+        if (won)
+        {
+            PlayerTotalWin++;
+            PhotonNetwork.LocalPlayer.SetCustomProperties(new Hashtable { { GameCompleteKey, PlayerTotalWin } });
+        }
+        else
+        {
+            OtherPlayerTotalWin++;
+        }
+        GameCompleteMessage = Singleton<LocaleManager>.Instance.GetTextFromID(won ? "txt_congratulations" : "txt_youLost");
+        StackManager.Instance.SpawnUIScreen("GameCompleteScreen", false);
+    }
+
     public override void OnJoinedRoom()
     {
         if (PhotonNetwork.PlayerListOthers.Length > 0)
@@ -85,6 +108,10 @@ public class GameController : PhotonSingleton<GameController>
         if (!targetPlayer.IsLocal && changedProps.ContainsKey(RematchMessageKey) && OnRematchMessageReceived != null)
         {
             OnRematchMessageReceived(changedProps[RematchMessageKey].ToString());
+        }
+        if (!targetPlayer.IsLocal && changedProps.ContainsKey(GameCompleteKey) && GamePlay.Instance != null && !GamePlay.Instance.gameComplete)
+        {
+            EndMatch(false);
         }
     }
 

@@ -204,7 +204,7 @@ public class GamePlay : MonoBehaviour
     /// <summary>
     /// Ends a move: upright board pieces are fixed (isCheckFix), loose neighbours with the same
     /// turn join into one group, loose pieces draw above fixed ones with the moved piece on top,
-    /// the held piece is let go and the puzzle is complete once every piece is fixed.
+    /// the held piece is let go and the puzzle is complete, and the match won, once every piece is fixed.
     /// </summary>
     public void MaintainOrder(RectTransform piece, bool isCheckFix)
     {
@@ -258,12 +258,11 @@ public class GamePlay : MonoBehaviour
         CancelInvoke("StartHint");
         if (!gameComplete && totalPiecesList.TrueForAll(o => o._IsFixed))
         {
-            gameComplete = true;
-            StopHint();
             if (last_piece_drag_effect != null)
             {
                 last_piece_drag_effect.SetActive(false);
             }
+            PhotonSingleton<GameController>.Instance.EndMatch(true);
         }
         else if (!gameComplete)
         {

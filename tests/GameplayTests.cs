@@ -102,7 +102,7 @@ public class GameplayTests : IDisposable
     }
 
     [Fact]
-    public void FixingEveryPieceCompletesThePuzzle()
+    public void FixingEveryPieceWinsTheMatch()
     {
         GamePlay gamePlay = StartMatch();
         foreach (PiceDetails pice in gamePlay.totalPiecesList)
@@ -112,6 +112,10 @@ public class GameplayTests : IDisposable
         }
         Assert.True(gamePlay.gameComplete);
         Assert.Equal(0, gamePlay.scrollContainer.childCount);
+        // The rival is told and the end screen opens with the win counted.
+        Assert.Equal(1, Photon.Pun.PhotonNetwork.LocalPlayer.CustomProperties["GameComplete"]);
+        GameCompleteScreen end = StackManager.Instance.PeekScreen().GetComponent<GameCompleteScreen>();
+        Assert.Equal(new[] { "Congratulations!", "1", "0" }, new[] { end.txtWinnerMessage.text, end.txtPlayerWins.text, end.txtOtherPlayerWins.text });
     }
 
     [Fact]

@@ -202,15 +202,24 @@ public class MultiplayerTests
             new[] { stats.txtOnlineUsers.text, stats.txtLiveRooms.text, stats.txtWaitingUsers.text, stats.txtPlayingUsers.text });
     }
 
+    // The rival's finish, as its client sends it, ends this board and opens the end screen.
+    static GameCompleteScreen RivalFinishes(Player rival, int wins)
+    {
+        rival.SetCustomProperties(new Hashtable { { "GameComplete", wins } });
+        Engine.Run(2);
+        Assert.True(GamePlay.Instance.gameComplete);
+        return StackManager.Instance.PeekScreen().GetComponent<GameCompleteScreen>();
+    }
+
     [Fact]
-    public void RematchThenLeave()
+    public void RivalFinishesFirstThenRematchKeepsTheWinsThenLeave()
     {
         JoinLobby();
         int played = UserProfile.Instance.userData.MatchPlayed;
         Player rival = PlayMatch("0");
         Engine.Run(2);
-        GameCompleteScreen end = new GameObject("GameCompleteScreen").AddComponent<GameCompleteScreen>();
-        Assert.Equal("Rival", end.txtOtherPlayerName.text);
+        GameCompleteScreen end = RivalFinishes(rival, 1);
+        Assert.Equal(new[] { "You lost!", "0", "1", "Rival" }, new[] { end.txtWinnerMessage.text, end.txtPlayerWins.text, end.txtOtherPlayerWins.text, end.txtOtherPlayerName.text });
         Assert.True(end.BtnRematch.activeSelf);
         end.OnRematchClick();
         Assert.Equal("Let's play again!", end.txtPlayerResponse.text);
@@ -223,7 +232,8 @@ public class MultiplayerTests
         Assert.Equal(played + 2, UserProfile.Instance.userData.MatchPlayed);
         Assert.Equal(1, scene);
 
-        end = new GameObject("GameCompleteScreen").AddComponent<GameCompleteScreen>();
+        end = RivalFinishes(rival, 2);
+        Assert.Equal("2", end.txtOtherPlayerWins.text);
         end.OnLeaveGameClick();
         Engine.Run(3);
         Assert.Equal(0, scene);
