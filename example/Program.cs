@@ -17,7 +17,7 @@ static class Program
         Engine.RegisterScene(1, "Match", Scenes.Match);
         SceneManager.LoadScene(0);
         Engine.RunSeconds(2f);
-        Console.WriteLine("ready: tap <Component|object> <Method> [args], type <Component|object> <text>, pointer down|drag|up <x> <y> [object], rival <name> | rival <key> <value>, "
+        Console.WriteLine("ready: tap <Component|object> <Method> [args], type <Component|object> <text>, pointer down|drag|up <x> <y> [object], rival <name> [from <lobby>] | rival <key> <value>, "
             + "token <t>, push <json>, visible <object>, online, offline, camera allow|deny, rotate, pause, resume, wait <seconds>, screen, quit");
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -38,7 +38,7 @@ static class Program
             case "wait": Engine.RunSeconds(float.Parse(w[1])); break;
             case "screen": Print(); break;
             case "rival":
-                if (w.Length == 2) rival = Photon.Pun.PhotonNetwork.SimulatePlayerEntered(w[1]);
+                if (w.Length == 2 || w[2] == "from") rival = Photon.Pun.PhotonNetwork.SimulatePlayerEntered(w[1], w.Length > 3 ? w[3] : null);
                 else rival.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { w[1], string.Join(" ", w.Skip(2)) } });
                 break;
             case "pause": Engine.SendApplicationPause(true); break;

@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Photon connection and matchmaking. Passes the Photon callbacks on to the screens as
-/// PhotonResponses. Players meet only in a room of the same room type and game mode.
+/// PhotonResponses. Players meet only in a room of the same room type, game mode and level.
 /// </summary>
 public class NetworkManager : PhotonSingleton<NetworkManager>
 {
@@ -48,7 +48,7 @@ public class NetworkManager : PhotonSingleton<NetworkManager>
     }
 
     /// <summary>
-    /// Joins an open room of the chosen room type and mode; when none is open, one is made.
+    /// Joins an open room of the chosen room type, mode and level; when none is open, one is made.
     /// </summary>
     public void JoinRoom(bool createNew)
     {
@@ -65,7 +65,7 @@ public class NetworkManager : PhotonSingleton<NetworkManager>
 
     TypedLobby RoomLobby()
     {
-        return new TypedLobby(RoomType + "_" + UserGameMode, LobbyType.Default);
+        return new TypedLobby(RoomType + "_" + UserGameMode + "_" + UserLevel, LobbyType.Default);
     }
 
     void CreateRoom()

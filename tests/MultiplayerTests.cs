@@ -152,9 +152,9 @@ public class MultiplayerTests
     }
 
     [Fact]
-    public void LevelAndModeComeFromTheDropdowns()
+    public void LevelAndModeComeFromTheDropdownsAndChooseTheRival()
     {
-        StartGame();
+        JoinLobby();
         NetworkManager network = PhotonSingleton<NetworkManager>.Instance;
         menu.OnDropdownValueChange(0);
         Assert.Equal(1, network.UserLevel);
@@ -166,6 +166,15 @@ public class MultiplayerTests
         Assert.Equal(GameMode.PieceBase, network.UserGameMode);
         menu.OnGameModeDropdownValueChange(0);
         Assert.Equal(GameMode.TimeBase, network.UserGameMode);
+        // A player who searched another level is not matched into this player's room.
+        menu.Connect("0");
+        Engine.Run(3);
+        PhotonNetwork.SimulatePlayerEntered("Other", "0_TimeBase_1");
+        Engine.Run(2);
+        Assert.Equal(1, PhotonNetwork.CurrentRoom.PlayerCount);
+        PhotonNetwork.SimulatePlayerEntered("Rival", "0_TimeBase_3");
+        Engine.Run(2);
+        Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
     }
 
     [Fact]

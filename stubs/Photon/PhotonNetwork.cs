@@ -132,14 +132,15 @@ namespace Photon.Pun
             SceneManager.LoadScene(levelNumber);
         }
 
-        // Stand-in only: another player joins the local player's room, as a second device would.
-        public static Player SimulatePlayerEntered(string nickName)
+        // Stand-in only: another player joins the local player's room, as a second device would; one
+        // that searched another lobby (lobbyName, null for the room's own) is not matched into it.
+        public static Player SimulatePlayerEntered(string nickName, string lobbyName = null)
         {
             Player player = new Player { NickName = nickName };
             Send(() =>
             {
                 Room room = CurrentRoom;
-                if (room == null || !room.IsOpen || (room.MaxPlayers != 0 && room.PlayerCount >= room.MaxPlayers)) return;
+                if (room == null || !room.IsOpen || (room.MaxPlayers != 0 && room.PlayerCount >= room.MaxPlayers) || (lobbyName != null && lobbyName != room.LobbyName)) return;
                 room.Add(player);
                 Call(c => c.OnPlayerEnteredRoom(player));
             });
