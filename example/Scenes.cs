@@ -27,7 +27,9 @@ static class Scenes
         Canvas canvas = UICanvas();
         MainScreen main = Screen<MainScreen>(canvas, "MainScreen");
         main.LobbyPanel.AddComponent<NetworkStatics>();
-        main.gameObject.AddComponent<com.lannolin.multiplayertest.PlayerNameInputField>();
+        // The name field's InputField hands each edit to SetPlayerName, as the scene wires it.
+        var playerName = main.gameObject.AddComponent<com.lannolin.multiplayertest.PlayerNameInputField>();
+        playerName.GetComponent<InputField>().onValueChanged.AddListener(playerName.SetPlayerName);
         Screen<GameCurrency>(canvas, "Coins");
         Screen<GameCurrencyTicket>(canvas, "Tickets");
         Screen<ChestBoxModuleDemo>(canvas, "ChestBoxes");

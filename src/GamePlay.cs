@@ -309,12 +309,14 @@ public class GamePlay : MonoBehaviour
     }
 
     /// <summary>
-    /// Lays the tray out along x in portrait and down y in landscape; every tray piece gets a
-    /// Draggable so it can be dragged out.
+    /// Lays the tray out along x in portrait and down y in landscape, and scrolls it only that way;
+    /// every tray piece gets a Draggable so it can be dragged out.
     /// </summary>
     public void CheckForSlider()
     {
         bool portrait = Singleton<OrientationDetector>.Instance.currentOrientation == ScreenOrientation.Portrait;
+        scrlRect.horizontal = portrait;
+        scrlRect.vertical = !portrait;
         int count = scrollContainer.childCount;
         scrollContainer.sizeDelta = portrait ? new Vector2(count * TraySpacing, TraySpacing) : new Vector2(TraySpacing, count * TraySpacing);
         for (int i = 0; i < count; i++)
