@@ -1,7 +1,7 @@
 [System.Serializable]
 public class Locale
 {
-    // Language code, e.g. "en", "fr"; also the name of its string table.
+    // The LocaleManager_Balloon.Locales name in lower case, e.g. "en", "fr", "zhsi".
     public string languageLocale;
 
     public Locale(string languageLocale)

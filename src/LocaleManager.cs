@@ -4,14 +4,11 @@ using System.Xml.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Holds the string table of the chosen language (Resources "Localization/&lt;code&gt;", entries
-/// &lt;string name="id"&gt;text&lt;/string&gt;). The choice is kept in PlayerPrefs "LastSelectedLanguage" as the
-/// LocaleManager_Balloon.Locales number, so both managers share one language.
+/// Follows LocaleManager_Balloon, which holds the one language choice (PlayerPrefs "LastSelectedLanguage")
+/// and its table (Resources "Locales/Strings-XX", entries &lt;string name="id"&gt;text&lt;/string&gt;).
 /// </summary>
 public class LocaleManager : Singleton<LocaleManager>
 {
-    const string DefaultLanguage = "en";
-
     // Raised after xDocLocale holds the new table.
     public static event Action<Locale> OnLocaleChangedEvent;
     public Locale currentLocale;
@@ -19,21 +16,31 @@ public class LocaleManager : Singleton<LocaleManager>
 
     void Awake()
     {
-        ChangeLocale(((LocaleManager_Balloon.Locales)PlayerPrefs.GetInt("LastSelectedLanguage", 0)).ToString().ToLower());
+        // The balloon manager is made once a run; a new start in the same process finds its object gone.
+        if (LocaleManager_Balloon.instance == null)
+            LocaleManager_Balloon.isInitialized = false;
+        LocaleManager_Balloon.init();
+        LocaleManager_Balloon.OnLocaleChangedEvent += OnBalloonLocaleChanged;
+        OnBalloonLocaleChanged(LocaleManager_Balloon.instance.currentLocale);
     }
 
+    void OnDestroy()
+    {
+        LocaleManager_Balloon.OnLocaleChangedEvent -= OnBalloonLocaleChanged;
+    }
+
+    // Language code as the Locales name in any case, e.g. "fr".
     public void ChangeLocale(string languageCode)
     {
-        PlayerPrefs.SetInt("LastSelectedLanguage", (int)Enum.Parse(typeof(LocaleManager_Balloon.Locales), languageCode, true));
-        currentLocale = new Locale(languageCode);
-        xDocLocale = LoadTable(languageCode);
-        if (OnLocaleChangedEvent != null)
-            OnLocaleChangedEvent(currentLocale);
+        LocaleManager_Balloon.instance.ChangeLocale((LocaleManager_Balloon.Locales)Enum.Parse(typeof(LocaleManager_Balloon.Locales), languageCode, true));
     }
 
-    XDocument LoadTable(string languageCode)
+    void OnBalloonLocaleChanged(LocaleManager_Balloon.Locales locale)
     {
-        return XDocument.Parse(Resources.Load<TextAsset>("Localization/" + languageCode).text);
+        currentLocale = new Locale(locale.ToString().ToLower());
+        xDocLocale = LocaleManager_Balloon.instance.xDocLocale;
+        if (OnLocaleChangedEvent != null)
+            OnLocaleChangedEvent(currentLocale);
     }
 
     public Locale GetCurrentLocale()
@@ -59,7 +66,8 @@ public class LocaleManager : Singleton<LocaleManager>
     // The id whose English text is the given text (labels are authored in English); empty when none.
     public string GetIDFromText(string text)
     {
-        XElement entry = LoadTable(DefaultLanguage).Descendants("string").FirstOrDefault(s => s.Value == text);
+        XDocument english = XDocument.Parse(Resources.Load<TextAsset>("Locales/Strings-" + LocaleManager_Balloon.Locales.EN).text);
+        XElement entry = english.Descendants("string").FirstOrDefault(s => s.Value == text);
         return entry != null ? entry.Attribute("name").Value : string.Empty;
     }
 }

@@ -67,6 +67,7 @@ public class DiscoveryTests : IDisposable
         Engine.Reset();
         InputController.canInput = true;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", install);
+        PlayerPrefs.SetInt("launchCount", 1);
         PlayerPrefs.SetInt("LastSelectedLanguage", (int)Enum.Parse<LocaleManager_Balloon.Locales>(language, true));
         new GameObject("UserProfile").AddComponent<UserProfile>();
         new GameObject("DiscoveryScreenManager").AddComponent<DiscoveryScreenManager>();

@@ -12,11 +12,11 @@ public class MiscTests
         LocaleManager_Balloon.isInitialized = false;
         TextMesh mesh = new GameObject("title").AddComponent<TextMesh>();
         mesh.fontSize = 20;
-        mesh.gameObject.AddComponent<LocaleText_Balloon>().SetLocaleTextID("txt_finding_opponent", 12f);
-        Assert.Equal("Finding an \nopponent \nfor you ", mesh.text);
+        mesh.gameObject.AddComponent<LocaleText_Balloon>().SetLocaleTextID("txt_cantplayAgain", 12f);
+        Assert.Equal("Can't play \nagain ", mesh.text);
 
         LocaleManager_Balloon.instance.ChangeLocale(LocaleManager_Balloon.Locales.FR);
-        Assert.Equal("Recherche \nd'un \nadversaire \npour vous ", mesh.text);
+        Assert.Equal("Impossible \nde rejouer ", mesh.text);
         Assert.Equal(18, mesh.fontSize);
         Assert.Equal(4, PlayerPrefs.GetInt("LastSelectedLanguage"));
     }

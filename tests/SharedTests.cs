@@ -39,8 +39,9 @@ public class SharedTests
         Assert.Equal("50 pièces", coins.text);
         Assert.Equal("fr", Singleton<LocaleManager>.Instance.GetCurrentLocale().languageLocale);
 
-        // The choice is kept for the next start.
+        // The choice is kept for the next start (not the first launch, which takes the device language).
         Engine.Reset();
+        PlayerPrefs.SetInt("launchCount", 1);
         PlayerPrefs.SetInt("LastSelectedLanguage", (int)LocaleManager_Balloon.Locales.FR);
         Assert.Equal("Impossible de rejouer", Singleton<LocaleManager>.Instance.GetTextFromID("txt_cantplayAgain"));
     }
