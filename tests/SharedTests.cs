@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LannoLin.Controllers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,6 +45,45 @@ public class SharedTests
         PlayerPrefs.SetInt("launchCount", 1);
         PlayerPrefs.SetInt("LastSelectedLanguage", (int)LocaleManager_Balloon.Locales.FR);
         Assert.Equal("Impossible de rejouer", Singleton<LocaleManager>.Instance.GetTextFromID("txt_cantplayAgain"));
+    }
+
+    // The menu's two labels as the start makes them: one follows LocaleManager, the balloon LocaleManager_Balloon.
+    [Fact]
+    public void EitherManagersSwitchReachesBothLabelsInEveryListedLanguage()
+    {
+        Engine.Reset();
+        Text coins = Label("CoinsLabel", "");
+        Locale_FormattedText formatted = coins.gameObject.AddComponent<Locale_FormattedText>();
+        formatted.txtID = "txt_coins";
+        formatted.key = "###";
+        formatted.value = "50";
+        GameObject balloon = new GameObject("PlayBalloon", typeof(TextMesh));
+        balloon.SetActive(false);
+        balloon.AddComponent<LocaleText_Balloon>().TxtID = "txt_play";
+        balloon.SetActive(true);
+        TextMesh play = balloon.GetComponent<TextMesh>();
+        Engine.Frame();
+        Assert.Equal(("50 Coins", "Play"), (coins.text, play.text));
+
+        Singleton<LocaleManager>.Instance.ChangeLocale("fr");
+        Assert.Equal(("50 pièces", "Jouer"), (coins.text, play.text));
+        LocaleManager_Balloon.instance.ChangeLocale(LocaleManager_Balloon.Locales.DE);
+        Assert.Equal(("50 Münzen", "Spielen"), (coins.text, play.text));
+        Assert.Equal("de", Singleton<LocaleManager>.Instance.GetCurrentLocale().languageLocale);
+
+        // The next-language button goes round every listed language, each with its own table, back to EN.
+        LocaleManager_Balloon.instance.ChangeLocale(LocaleManager_Balloon.Locales.EN);
+        LocaleManager_Balloon.Locales[] all = Enum.GetValues<LocaleManager_Balloon.Locales>();
+        List<LocaleManager_Balloon.Locales> visited = new List<LocaleManager_Balloon.Locales>();
+        for (int i = 1; i <= all.Length; i++)
+        {
+            LocaleManager_Balloon.instance.ChangeToNextLocale();
+            visited.Add(LocaleManager_Balloon.instance.currentLocale);
+            if (i < all.Length)
+                Assert.True(coins.text.StartsWith("50") && coins.text != "50 Coins" && play.text != "" && play.text != "Play", visited[^1] + ": " + coins.text + ", " + play.text);
+        }
+        Assert.Equal(all.Skip(1).Append(LocaleManager_Balloon.Locales.EN), visited);
+        Assert.Equal(("50 Coins", "Play"), (coins.text, play.text));
     }
 
     [Fact]
