@@ -167,8 +167,21 @@ public partial class InAppDataManager : MonoBehaviour {
         Invoke("InitSkus", .3f);
     }
 
+    // The store's products are priced in the player's currency: it tells the country. Until the store is
+    // initialised there are no products; OnProductRequestSuccess calls this again once it is.
     void InitSkus()
     {
+        if (UnityPurchaseManager.m_StoreController == null)
+        {
+            return;
+        }
+
+        DetectedCountry = UnityPurchaseManager.m_StoreController.products.all[0].metadata.isoCurrencyCode;
+        Singleton<DataManagerScript>.Instance.CountryCode = getCountryCodeFromCurrancyCode(DetectedCountry);
+        if (OnCountyCodeReceived != null)
+        {
+            OnCountyCodeReceived(Singleton<DataManagerScript>.Instance.CountryCode);
+        }
     }
 
     //This function will load the In app Data XML
@@ -362,6 +375,7 @@ public partial class InAppDataManager : MonoBehaviour {
                 Singleton<SubscriptionController>.Instance.checkForSubscription(product, "init");
             }
         }
+        InitSkus();
     }
 
     private string getCountryCodeFromCurrancyCode(string DetectedCurrancy)

@@ -57,6 +57,23 @@ public class UserProfile : MonoBehaviour
         ParseDataFiles();
     }
 
+    void OnEnable()
+    {
+        InAppDataManager.OnCountyCodeReceived += OnCountyCodeReceived;
+    }
+
+    void OnDisable()
+    {
+        InAppDataManager.OnCountyCodeReceived -= OnCountyCodeReceived;
+    }
+
+    // The store tells the country after a new player's record is inserted: it goes into the profile, here and in the cloud.
+    void OnCountyCodeReceived(string countryCode)
+    {
+        userData.CountryCode = countryCode;
+        UpdateUserDataInXml(AWSUpdateProfile.All);
+    }
+
     #region Currency
     public static void UpdateCoinBalance()
     {

@@ -1,6 +1,7 @@
 // Stands in for the Unity IAP store (billing). It answers unpaid (PaymentDeclined) unless a test sets
 // StandardPurchasingModule.TestAnswerPaid; a paid answer gives a Google Play receipt as Unity IAP does.
-// Metadata is what Unity's own editor store (FakeStore) gives.
+// Metadata is what Unity's own editor store (FakeStore) gives, in the currency of the setting UNITY_IAP_CURRENCY
+// (an ISO code, default USD).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -118,12 +119,14 @@ namespace UnityEngine.Purchasing
         public PlayStore(IStoreListener listener, List<ProductDefinition> defs)
         {
             this.listener = listener;
+            string currency = Environment.GetEnvironmentVariable("UNITY_IAP_CURRENCY");
+            if (string.IsNullOrEmpty(currency)) currency = "USD";
             products = new ProductCollection
             {
                 all = defs.Select(d => new Product
                 {
                     definition = d,
-                    metadata = new ProductMetadata { localizedPriceString = "$0.01", localizedTitle = "Fake title for " + d.id, localizedDescription = "Fake description", isoCurrencyCode = "USD", localizedPrice = 0.01m },
+                    metadata = new ProductMetadata { localizedPriceString = "0.01 " + currency, localizedTitle = "Fake title for " + d.id, localizedDescription = "Fake description", isoCurrencyCode = currency, localizedPrice = 0.01m },
                     receipt = owned.TryGetValue(d.id, out var r) ? r : null
                 }).ToArray()
             };

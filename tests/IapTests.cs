@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
 using LannoLin.Controllers;
@@ -153,17 +152,33 @@ public class IapTests
     }
 
     [Fact]
-    public void LanguageAndCountryFromCodes()
+    public void StoreCurrencyTellsTheCountry()
     {
-        Engine.Reset();
-        InAppDataManager iap = new GameObject("InAppDataManager").AddComponent<InAppDataManager>();
-        // Nothing in src sets the detected currency (OnCountyCodeReceived is never raised).
-        FieldInfo detected = typeof(InAppDataManager).GetField("DetectedCountry", BindingFlags.NonPublic | BindingFlags.Instance);
-        detected.SetValue(iap, "JPY");
-        Assert.Equal("JA", iap.getLanguageFromCurrancyCode());
-        detected.SetValue(iap, "CNY");
-        Assert.Equal("ZHsi", iap.getLanguageFromCurrancyCode());
-        Assert.Equal("EL", iap.GetcountryFromAlphaCode("GR"));
-        Assert.Equal("MS", iap.GetcountryFromAlphaCode("SG"));
+        // The store prices in yen: once it is initialised, the country and language follow, and the profile keeps the country.
+        string currency = Environment.GetEnvironmentVariable("UNITY_IAP_CURRENCY");
+        List<string> received = new List<string>();
+        Action<string> onCountry = received.Add;
+        InAppDataManager.OnCountyCodeReceived += onCountry;
+        Environment.SetEnvironmentVariable("UNITY_IAP_CURRENCY", "JPY");
+        try
+        {
+            InAppDataManager iap = Shop(IpAddressManager.GameUser.Live);
+            Engine.RunUntilIdle();
+            Assert.Equal(new[] { "JA" }, received);
+            Assert.Equal("JA", Singleton<DataManagerScript>.Instance.CountryCode);
+            Assert.Equal("JA", iap.getLanguageFromCurrancyCode());
+            using (AmazonDynamoDBClient client = new AmazonDynamoDBClient())
+            {
+                Dictionary<string, AttributeValue> key = new Dictionary<string, AttributeValue> { { "UniqueId", new AttributeValue(DataBaseManager.Instance.UniqueId) } };
+                Assert.Equal("JA", client.GetItemAsync("jigsaw_userprofile", key).Result.Item["CountryCode"].S);
+            }
+            Assert.Equal("EL", iap.GetcountryFromAlphaCode("GR"));
+            Assert.Equal("MS", iap.GetcountryFromAlphaCode("SG"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_IAP_CURRENCY", currency);
+            InAppDataManager.OnCountyCodeReceived -= onCountry;
+        }
     }
 }
