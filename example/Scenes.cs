@@ -23,6 +23,7 @@ static class Scenes
             managers.AddComponent<OrientationDetector>();
             managers.AddComponent<ChestBoxController>();
             managers.AddComponent<GameUIController>();
+            managers.AddComponent<AdvertIdController>();
         }
         Canvas canvas = UICanvas();
         MainScreen main = Screen<MainScreen>(canvas, "MainScreen");

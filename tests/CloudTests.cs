@@ -219,13 +219,25 @@ public class CloudTests : IDisposable
     [Fact]
     public void IsTestDeviceAsksDevicesInfo()
     {
-        // This device has no advertising id, so DevicesInfo cannot list it: not a test device, and no answer is kept.
-        DataBaseManager db = StartGame();
-        Assert.False(db.isTestDevice());
-        Engine.RunUntilIdle();
-        Assert.Equal(-1, PlayerPrefs.GetInt("isLocalTestDevice", -1));
-        PlayerPrefs.SetInt("isLocalTestDevice", 1);
-        Assert.True(db.isTestDevice());
+        // A device whose advertising id DevicesInfo lists is a test device; a new device with an id of its own is not.
+        string adId = Environment.GetEnvironmentVariable("UNITY_ADVERTISING_ID");
+        string listed = "test-device-" + Guid.NewGuid();
+        Put(new Dictionary<string, AttributeValue> { { "AdvertiseId", new AttributeValue(listed) } }, "DevicesInfo");
+        Environment.SetEnvironmentVariable("UNITY_ADVERTISING_ID", listed);
+        try
+        {
+            DataBaseManager db = StartGame();
+            Assert.Equal(1, PlayerPrefs.GetInt("isLocalTestDevice", -1));
+            Assert.True(db.isTestDevice());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_ADVERTISING_ID", adId);
+            Db.DeleteItemAsync("DevicesInfo", new Dictionary<string, AttributeValue> { { "AdvertiseId", new AttributeValue(listed) } }).Wait();
+        }
+        DataBaseManager other = StartGame();
+        Assert.Equal(0, PlayerPrefs.GetInt("isLocalTestDevice", -1));
+        Assert.False(other.isTestDevice());
     }
 
     [Fact]

@@ -27,10 +27,18 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
 
-        // No advertising id on this device: the answer (no id, tracking off, an error) comes on the next frame.
+        // The device's advertising id: the setting UNITY_ADVERTISING_ID, else one made once and kept in the data folder.
+        // The answer (the id, tracking on, no error) comes on the next frame.
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {
-            Engine.Post(() => delegateMethod("", false, "Advertising identifier not available"));
+            string id = Environment.GetEnvironmentVariable("UNITY_ADVERTISING_ID");
+            if (string.IsNullOrEmpty(id))
+            {
+                string file = Path.Combine(persistentDataPath, "AdvertisingId.txt");
+                if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString());
+                id = File.ReadAllText(file);
+            }
+            Engine.Post(() => delegateMethod(id, true, ""));
             return true;
         }
 
