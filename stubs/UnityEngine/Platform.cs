@@ -53,13 +53,14 @@ namespace UnityEngine
             ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 p) && rect.rect.Contains(p);
     }
 
-    // No Android device: every Java call answers the type's default.
+    // No Android device: every Java call answers the type's default, but the game's plugin, which
+    // answers "NA" for a device locale it can't tell (getCountryCode).
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
         public T Call<T>(string method, params object[] args) => default;
         public void Call(string method, params object[] args) { }
-        public T CallStatic<T>(string method, params object[] args) => default;
+        public T CallStatic<T>(string method, params object[] args) => method == "getCountryCode" ? (T)(object)"NA" : default;
         public void CallStatic(string method, params object[] args) { }
         public T Get<T>(string field) => default;
         public T GetStatic<T>(string field) => default;
