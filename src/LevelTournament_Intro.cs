@@ -114,8 +114,8 @@ public class LevelTournament_Intro : MonoBehaviour
                 }
             }
 
-            // Throws if no reward child is active, because the index becomes -1.
-            if (activeChilds[activeChilds.Count - 1] != null)
+            // With every reward on the track no reward child is active, and there is no line to hide.
+            if (activeChilds.Count > 0 && activeChilds[activeChilds.Count - 1] != null)
             {
                 GameObject activeChild = activeChilds[activeChilds.Count - 1];
                 if (activeChild != null && activeChild.transform.Find("line") != null)

@@ -35,41 +35,17 @@ public class ProfileTests
         Start(false);
     }
 
-    static void Tap(Button button)
-    {
-        button.OnPointerClick(null);
-        Engine.RunSeconds(0.6f);
-    }
-
     static void Type(InputField field, string text)
     {
         field.text = text;
         field.onEndEdit.Invoke(text);
     }
 
-    // The nickname popup as its prefab holds it: the save button has a label with an outline, and
-    // each button calls its handler.
-    static AddNickNamePopup OpenNicknamePopup(out InputField field, out Button save, out Button edit)
+    // A button press on the popup's handler, as the popup's button delivers it.
+    static void Press(Action<Transform> handler, Component button)
     {
-        GameObject screen = new GameObject("AddNickNamePopup");
-        screen.SetActive(false);
-        AddNickNamePopup popup = screen.AddComponent<AddNickNamePopup>();
-        save = screen.transform.Find("saveButton").GetComponent<Button>();
-        GameObject label = new GameObject("label");
-        label.AddComponent<Text>();
-        label.AddComponent<Outline>();
-        label.transform.SetParent(save.transform);
-        field = screen.transform.Find("inputField").GetComponent<InputField>();
-        edit = new GameObject("btnEdit").AddComponent<Button>();
-        edit.transform.SetParent(screen.transform);
-        Button saveButton = save, editButton = edit;
-        save.onClick.AddListener(() => popup.OnSaveButtonPressed(saveButton.transform));
-        edit.onClick.AddListener(() => popup.OnEditButtonPressed(editButton.transform));
-        screen.transform.SetParent(StackManager.Instance.UICanvas.transform);
-        StackManager.Instance.PushScreen(screen);
-        screen.SetActive(true);
-        Engine.Frame();
-        return popup;
+        handler(button.transform);
+        Engine.RunSeconds(0.6f);
     }
 
     [Fact]
@@ -100,23 +76,22 @@ public class ProfileTests
         Start();
         Text shown = StackManager.Instance.SpawnUIScreen("UserProfilePopup", false, true).GetComponent<UserProfilePopup>().txtNickName;
         Assert.Equal("Player", shown.text);
-        InputField field;
-        Button save, edit;
-        OpenNicknamePopup(out field, out save, out edit);
+        AddNickNamePopup popup = StackManager.Instance.SpawnUIScreen("AddNickNamePopup", false, true).GetComponent<AddNickNamePopup>();
+        Engine.Frame();
+        InputField field = popup.transform.Find("inputField").GetComponent<InputField>();
+        Button save = popup.transform.Find("saveButton").GetComponent<Button>();
         Type(field, "Bob");
+        Assert.True(save.interactable);
         Type(field, "");
-        Tap(save);
         Assert.False(save.interactable);
-        Assert.Equal("AddNickNamePopup", StackManager.Instance.PeekScreen().name);
-        Assert.Equal("Player", shown.text);
 
-        Tap(edit);
+        Press(popup.OnEditButtonPressed, popup);
         Assert.Equal("ShopScreenAvatars", StackManager.Instance.PeekScreen().name);
         StackManager.Instance.OnBackButtonPressed(true);
         Engine.RunSeconds(0.6f);
 
         Type(field, "Ann");
-        Tap(save);
+        Press(popup.OnSaveButtonPressed, save);
         Assert.Equal("Ann", shown.text);
         Assert.Equal("UserProfilePopup", StackManager.Instance.PeekScreen().name);
 

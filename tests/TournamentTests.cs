@@ -25,18 +25,6 @@ public class TournamentTests : IDisposable
 
     public void Dispose() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
 
-    // The intro prefab's reward list holds its reward children; a spawned copy gets them here.
-    static TournamentTests()
-    {
-        StackManager.OnScreenStatusUpdatedEvent += (spawned, name) =>
-        {
-            if (!spawned || name != "LevelTournament_Intro") return;
-            GameObject screen = StackManager.Instance.PeekScreen();
-            foreach (Transform reward in screen.transform.Find("rewardsContainer"))
-                screen.GetComponent<LevelTournament_Intro>().RewardContainer.Add(reward.gameObject);
-        };
-    }
-
     static AttributeValue S(string s) => new AttributeValue(s);
     static AttributeValue N(int n) => new AttributeValue { N = n.ToString() };
     static string Time(double days) => DateTime.UtcNow.AddDays(days).ToString("yyyy-MM-dd HH':'mm':'ss");
@@ -100,7 +88,6 @@ public class TournamentTests : IDisposable
         managers.AddComponent<DiscoveryScreenManager>();
         managers.AddComponent<StackManager>();
         StackManager.Instance.PushScreen(new GameObject("EpisodeScreen").AddComponent<EpisodeScreen>().gameObject);
-        PrefabContent();
         DataBaseManager db = new GameObject("DataBaseManager").AddComponent<DataBaseManager>();
         Engine.RunUntilIdle();
         return db;
@@ -108,35 +95,6 @@ public class TournamentTests : IDisposable
 
     static Dictionary<string, object> Keep() => KeptPrefs.Where(PlayerPrefs.HasKey)
         .ToDictionary(k => k, k => PlayerPrefs.GetString(k, null) ?? (object)PlayerPrefs.GetInt(k));
-
-    // The intro prefab: one reward box per reward type (count, line; morecoins: gift/hours), track levels 1-15; LevelReward: one icon per type and "both".
-    static void PrefabContent()
-    {
-        Transform intro = Resources.Load<GameObject>("LevelTournament_Intro").transform;
-        foreach (string type in Enum.GetNames(typeof(GameRewardType)))
-        {
-            GameObject box = Child(intro.Find("rewardsContainer"), type, false);
-            Child(box.transform, "txt-count").AddComponent<Text>();
-            Child(box.transform, "line");
-            if (type == "morecoins") Child(Child(box.transform, "gift").transform, "txt-hr").AddComponent<Text>();
-        }
-        for (int level = 1; level <= 15; level++)
-        {
-            GameObject step = Child(intro.Find("ProgressContainer"), "Level-" + level);
-            step.AddComponent<Image>().enabled = false;
-            Child(step.transform, "right-mark", false);
-        }
-        GameObject icon = (GameObject)Resources.Load("LevelReward");
-        foreach (string type in Enum.GetNames(typeof(GameRewardType)).Append("both")) Child(icon.transform, type, false);
-    }
-
-    static GameObject Child(Transform parent, string name, bool active = true)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.SetActive(active);
-        return go;
-    }
 
     [Fact]
     public void WeeklyTournamentIsJoinedScoredAndResumedOnTheNextStart()
@@ -267,16 +225,14 @@ public class TournamentTests : IDisposable
         Assert.Equal("3 / 15", intro.Find("CurrentProgress").GetComponent<Text>().text);
         Assert.True(track.Find("Level-3/right-mark").gameObject.activeSelf);
 
-        Button close = Child(intro, "close").AddComponent<Button>();
-        intro.GetComponent<LevelTournament_Intro>().OnClosePressed(close.transform);
+        intro.GetComponent<LevelTournament_Intro>().OnClosePressed(intro);
         Engine.RunUntilIdle();
         Assert.Equal("EpisodeScreen", StackManager.Instance.PeekScreen().name);
 
         // Opened again; Play starts piece mode online and closes the intro.
         intro = StackManager.Instance.SpawnUIScreen("LevelTournament_Intro", false).transform;
         Engine.RunUntilIdle();
-        Button play = Child(intro, "play").AddComponent<Button>();
-        intro.GetComponent<LevelTournament_Intro>().OnPlayPressed(play.transform);
+        intro.GetComponent<LevelTournament_Intro>().OnPlayPressed(intro.Find("play"));
         Engine.RunUntilIdle();
         Assert.Equal(GameMode.PieceBase, PhotonSingleton<NetworkManager>.Instance.UserGameMode);
         Assert.True(PhotonNetwork.IsConnected);

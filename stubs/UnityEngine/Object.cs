@@ -97,7 +97,7 @@ namespace UnityEngine
             return go;
         }
 
-        // Field values as Unity serializes them: plain values, strings and engine objects (references inside the copy are remapped).
+        // Field values as Unity serializes them: plain values, strings, engine objects and lists of them (references inside the copy are remapped).
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
             var stubs = typeof(Object).Assembly;
@@ -107,6 +107,12 @@ namespace UnityEngine
                     if (f.IsInitOnly || (t.Assembly != stubs && !Serialized(f, false))) continue;
                     object v = f.GetValue(from);
                     if (v is Object o) v = map.TryGetValue(o, out var m) ? m : o;
+                    else if (v is System.Collections.IList list && f.FieldType.IsGenericType && typeof(Object).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
+                    {
+                        var copy = (System.Collections.IList)Activator.CreateInstance(f.FieldType);
+                        foreach (object item in list) copy.Add(item is Object io && map.TryGetValue(io, out var mi) ? mi : item);
+                        v = copy;
+                    }
                     else if (v != null && !(v is string) && !f.FieldType.IsValueType) continue;
                     f.SetValue(to, v);
                 }
@@ -116,7 +122,7 @@ namespace UnityEngine
             !f.IsStatic && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
             && !(forFilling && f.IsDefined(typeof(HideInInspector), true));
 
-        // Null engine-object fields of a game class get blank objects named after the field, as a scene would hand them in.
+        // Null engine-object fields of a game class get the child named after the field, else a blank object named so, as a scene would hand them in.
         internal static void Fill(Component c)
         {
             var stubs = typeof(Object).Assembly;
@@ -131,9 +137,13 @@ namespace UnityEngine
                     object v = null;
                     if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
                     {
-                        var child = new GameObject(f.Name, ft == typeof(RectTransform) || c.transform is RectTransform);
-                        child.transform.SetParent(c.transform, false);
-                        v = ft == typeof(GameObject) ? child : typeof(Transform).IsAssignableFrom(ft) ? child.transform : (object)child.AddComponent(ft);
+                        var child = c.transform.Find(f.Name)?.gameObject;
+                        if (child == null)
+                        {
+                            child = new GameObject(f.Name, ft == typeof(RectTransform) || c.transform is RectTransform);
+                            child.transform.SetParent(c.transform, false);
+                        }
+                        v = ft == typeof(GameObject) ? child : (object)(child.GetComponent(ft) ?? child.AddComponent(ft));
                     }
                     else
                     {
