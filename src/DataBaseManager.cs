@@ -575,7 +575,8 @@ public partial class DataBaseManager : MonoBehaviour
         return new DiscoveryCategory { CategoryId = text("CategoryId"), CategoryName = text("CategoryName"), PhotoId = text("PhotoId"), CategoryType = text("CategoryType"), CategoryUpdateDate = text("CategoryUpdateDate") };
     }
 
-    // The tapped category's images, all at once, into DiscoveryScreenManager.discoveryALLDataImageList.
+    // The tapped category's images, all at once, into DiscoveryScreenManager.discoveryALLDataImageList and onto the screen
+    // named screenName when it is on top.
     public void GetCategoryAllData(string categoryId, string categoryName, string categoryType, bool isNextPage, string lastPhotoId, string screenName, int pageNumber, int pageSize)
     {
         QueryRequest request = new QueryRequest
@@ -595,6 +596,11 @@ public partial class DataBaseManager : MonoBehaviour
                     image.CategoryName = categoryName;
                     image.CategoryType = categoryType;
                     DiscoveryScreenManager.Instance.discoveryALLDataImageList.Add(image);
+                }
+                GameObject screen = LannoLin.Controllers.StackManager.Instance.PeekScreen();
+                if (screen != null && screen.name == screenName)
+                {
+                    screen.GetComponent<NewArrivalScreen>().SetCategoryImages(DiscoveryScreenManager.Instance.discoveryALLDataImageList);
                 }
             }
         });

@@ -109,6 +109,21 @@ public class DiscoveryScreenManager : MonoBehaviour
         }
     }
 
+    // A picture's thumbnail as the grid's tiles load theirs: the copy kept on the device, else from the bucket (then kept).
+    public void LoadThumbnailFromPersistantPath(string categoryId, string photoId, Action<Sprite> onLoaded)
+    {
+        string path = categoryId + "/Thumbnail/" + photoId + ".jpg";
+        string file = Application.persistentDataPath + "/Discovery/" + path;
+        if (File.Exists(file))
+        {
+            onLoaded(CreateSprite(File.ReadAllBytes(file).Reverse().ToArray()));
+        }
+        else
+        {
+            DataBaseManager.Instance.DownloadDiscoveryFile(path, onLoaded);
+        }
+    }
+
     public static Sprite CreateSprite(byte[] bytes)
     {
         Texture2D texture = new Texture2D(4, 4, TextureFormat.RGBA32, false);

@@ -141,18 +141,21 @@ public class DiscoveryTests : IDisposable
     }
 
     [Fact]
-    public void TappingACategoryOpensNewArrivalScreenWithItsImages()
+    public void TappingACategoryOpensNewArrivalScreenWithItsPictures()
     {
         StartGame();
         OpenGrid();
         grid.OnPhotoContentButtonPressed(Tile(animals));
         Engine.RunUntilIdle();
-        GameObject top = StackManager.Instance.PeekScreen();
-        Assert.Equal("NewArrivalScreen", top.name);
-        Assert.Equal("Animals", top.GetComponent<NewArrivalScreen>().CategoryName);
+        NewArrivalScreen screen = StackManager.Instance.PeekScreen().GetComponent<NewArrivalScreen>();
+        Assert.Equal("Animals", screen.txtCategoryName.text);
         Assert.Equal(animals, DiscoveryScreenManager.Instance.ClickedCategoryId);
-        Assert.Equal(new[] { "p1", "p2" }, DiscoveryScreenManager.Instance.discoveryALLDataImageList.Select(i => i.PhotoId));
-        Assert.All(DiscoveryScreenManager.Instance.discoveryALLDataImageList, i => Assert.Equal("Animals", i.CategoryName));
+        Assert.Equal(new[] { "p1", "p2" }, screen.PhotoContent.Cast<Transform>().Select(t => t.name));
+        // p1's thumbnail comes from the bucket and is kept; p2 has none and keeps its placeholder.
+        Assert.Equal(30, screen.PhotoContent.Find("p1/img_photo").GetComponent<Image>().sprite.texture.width);
+        Assert.True(File.Exists(Path.Combine(install, "Discovery", animals, "Thumbnail", "p1.jpg")));
+        Assert.True(screen.PhotoContent.Find("p2/Img-bg").gameObject.activeSelf);
+        Assert.False(screen.PhotoContent.Find("p2/img_photo").gameObject.activeSelf);
     }
 
     [Fact]
