@@ -1,10 +1,9 @@
-// Stands in for Unity's EventSystem (the current one, enabled flag, selected object).
+// Stands in for Unity's EventSystem (the current one, enabled flag).
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; private set; }
 
         protected override void OnEnable()
         {
@@ -15,7 +14,5 @@ namespace UnityEngine.EventSystems
         {
             if (current == this) current = null;
         }
-
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
     }
 }

@@ -14,16 +14,11 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position, delta, pressPosition;
         public RaycastResult pointerPressRaycast, pointerCurrentRaycast;
-        public Camera pressEventCamera, enterEventCamera;
-        public GameObject pointerDrag;
+        public Camera pressEventCamera;
         public bool dragging;
-        public InputButton button;
-        public int clickCount;
     }
 }

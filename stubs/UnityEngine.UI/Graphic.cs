@@ -1,11 +1,6 @@
 // Stands in for Unity UI's drawn elements (Graphic, Text, Image): they hold what is set; nothing is drawn.
 using UnityEngine.EventSystems;
 
-namespace UnityEngine
-{
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-}
-
 namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
@@ -13,7 +8,6 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         Material m_Material;
         public virtual Material material { get => m_Material != null ? m_Material : (m_Material = new Material("Default UI Material")); set => m_Material = value; }
-        public bool raycastTarget = true;
         public RectTransform rectTransform => GetComponent<RectTransform>();
     }
 
@@ -24,8 +18,6 @@ namespace UnityEngine.UI
         public string text = "";
         public Font font { get; set; }
         public int fontSize = 14;
-        public TextAnchor alignment;
-        public bool resizeTextForBestFit;
     }
 
     public class Image : MaskableGraphic
@@ -34,12 +26,9 @@ namespace UnityEngine.UI
 
         public Sprite sprite { get; set; }
         Sprite m_OverrideSprite;
-        float m_FillAmount = 1f;
         public Type type;
-        public bool preserveAspect;
 
         public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : sprite; set => m_OverrideSprite = value; }
-        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 
         public void SetNativeSize()
         {

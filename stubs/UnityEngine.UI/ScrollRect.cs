@@ -1,4 +1,4 @@
-// Stands in for Unity UI's ScrollRect: holds content and positions; a drag moves the content by its delta.
+// Stands in for Unity UI's ScrollRect: holds content and its axes; a drag moves the content by its delta.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -7,14 +7,8 @@ namespace UnityEngine.UI
     {
         public RectTransform content { get; set; }
         public bool horizontal = true, vertical = true;
-        public Vector2 velocity;
-        public Vector2 normalizedPosition;
-        public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
-        public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
 
-        public void StopMovement() => velocity = Vector2.zero;
-
-        public virtual void OnBeginDrag(PointerEventData eventData) => velocity = Vector2.zero;
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
 
         public virtual void OnDrag(PointerEventData eventData)
         {

@@ -1,5 +1,4 @@
-// Stands in for Unity UI's controls (Selectable, Button, Toggle, Dropdown, InputField): values and events, no drawing.
-using System.Collections.Generic;
+// Stands in for Unity UI's controls (Selectable, Button, InputField): values and events, no drawing.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -26,48 +25,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
-    {
-        public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        bool m_IsOn;
-
-        public bool isOn
-        {
-            get => m_IsOn;
-            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
-        }
-    }
-
-    public class Dropdown : Selectable
-    {
-        public class OptionData
-        {
-            public string text;
-            public OptionData(string text) { this.text = text; }
-        }
-        public class DropdownEvent : UnityEvent<int> { }
-
-        public List<OptionData> options = new List<OptionData>();
-        public DropdownEvent onValueChanged = new DropdownEvent();
-        int m_Value;
-
-        public int value
-        {
-            get => m_Value;
-            set
-            {
-                int v = Mathf.Clamp(value, 0, options.Count > 0 ? options.Count - 1 : 0);
-                if (v == m_Value) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
-
-        public void AddOptions(List<string> texts) { foreach (string t in texts) options.Add(new OptionData(t)); }
-        public void ClearOptions() { options.Clear(); m_Value = 0; }
-    }
-
     public class InputField : Selectable
     {
         public class SubmitEvent : UnityEvent<string> { }
@@ -77,8 +34,6 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public int characterLimit;
         string m_Text = "";
-
-        public bool isFocused { get; private set; }
 
         public string text
         {
@@ -92,7 +47,5 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-
-        public void ActivateInputField() { if (IsActive() && IsInteractable()) isFocused = true; }
     }
 }

@@ -6,10 +6,8 @@ namespace UnityEngine
 {
     public struct UIVertex
     {
-        public Vector3 position, normal;
+        public Vector3 position;
         public Color32 color;
-        public Vector2 uv0, uv1;
-        public static UIVertex simpleVert = new UIVertex { normal = new Vector3(0, 0, -1), color = new Color32(255, 255, 255, 255) };
     }
 }
 
@@ -19,11 +17,9 @@ namespace UnityEngine.UI
     {
         Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
         Vector2 m_EffectDistance = new Vector2(1f, -1f);
-        bool m_UseGraphicAlpha = true;
 
         public Color effectColor { get => m_EffectColor; set => m_EffectColor = value; }
         public Vector2 effectDistance { get => m_EffectDistance; set => m_EffectDistance = value; }
-        public bool useGraphicAlpha { get => m_UseGraphicAlpha; set => m_UseGraphicAlpha = value; }
 
         // As Unity: each vertex in [start, end) is copied to the end, and the original becomes the offset, tinted shadow.
         protected void ApplyShadowZeroAlloc(List<UIVertex> verts, Color32 color, int start, int end, float x, float y)
@@ -36,8 +32,7 @@ namespace UnityEngine.UI
                 verts.Add(vt);
                 vt.position = new Vector3(vt.position.x + x, vt.position.y + y, vt.position.z);
                 Color32 c = color;
-                if (m_UseGraphicAlpha)
-                    c.a = (byte)(c.a * verts[i].color.a / 255);
+                c.a = (byte)(c.a * verts[i].color.a / 255);
                 vt.color = c;
                 verts[i] = vt;
             }

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public bool overrideSorting;
     }
 
     public class CanvasGroup : Behaviour
@@ -68,14 +67,12 @@ namespace UnityEngine
         public string text = "";
         public int fontSize;
         public float characterSize = 1f;
-        public TextAnchor anchor;
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume = 1f;
-        public bool mute, loop;
+        public bool mute;
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = clip != null;
@@ -93,17 +90,11 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public AnimatorUpdateMode updateMode;
-        public float speed = 1f;
         public string currentState { get; private set; }
 
         public void SetTrigger(string name) => parameters[name] = true;
         public void ResetTrigger(string name) => parameters[name] = false;
-        public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => currentState = stateName;    }
 
     public abstract class StateMachineBehaviour : Object

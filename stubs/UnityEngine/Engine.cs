@@ -27,7 +27,6 @@ namespace UnityEngine
         static readonly HashSet<Task> slow = new HashSet<Task>();
         static readonly Dictionary<int, KeyValuePair<string, Action>> scenes = new Dictionary<int, KeyValuePair<string, Action>>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-        internal static int sceneIndex = -1;
         static int pendingScene = -1;
 
         class Invocation { public MonoBehaviour target; public string method; public double at; public float repeat; }
@@ -104,7 +103,7 @@ namespace UnityEngine
             while (posted.TryDequeue(out _)) { }
             lock (tracked) { tracked.Clear(); slow.Clear(); }
             time = unscaledTime = 0; frameCount = 0; timeScale = 1f; DeltaTime = 1f / 30f;
-            sceneIndex = pendingScene = -1;
+            pendingScene = -1;
             Resources.cache.Clear();
             PlayerPrefs.Clear();
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -232,11 +231,9 @@ namespace UnityEngine
         {
             foreach (var o in objects.ToArray())
                 if (!o.destroyed_ && o.inScene && o.transform.parent == null && !o.dontDestroy) DestroyNow(o);
-            sceneIndex = index;
             scenes[index].Value();
         }
 
         internal static int SceneIndex(string name) => scenes.Where(s => s.Value.Key == name).Select(s => s.Key).DefaultIfEmpty(-1).First();
-        internal static string SceneName(int index) => scenes.TryGetValue(index, out var s) ? s.Key : "";
     }
 }

@@ -31,11 +31,6 @@ namespace UnityEngine
             return Read(Parse(json), type, null);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (!string.IsNullOrEmpty(json)) Read(Parse(json), objectToOverwrite.GetType(), objectToOverwrite);
-        }
-
         static JsonNode Parse(string json)
         {
             try { return JsonNode.Parse(json); }

@@ -180,8 +180,6 @@ namespace UnityEngine.Networking
             return r;
         }
 
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             task ??= Http.Send(method, url, body, headers);

@@ -1,11 +1,9 @@
 // Stands in for Unity's device side: Screen, SystemInfo, Input, RectTransformUtility, Android bridge (no device here).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-    public enum KeyCode { None = 0, Escape = 27 }
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     // The host sets the screen and pointer through these plain fields.
@@ -19,23 +17,13 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel => "Stand-in PC";
-        public static string deviceName => Environment.MachineName;
         public static string operatingSystem => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
-        public static string deviceUniqueIdentifier => Convert.ToHexString(System.Security.Cryptography.MD5.HashData(
-            System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + Environment.UserName))).ToLowerInvariant();
     }
 
     public static class Input
     {
         public static Vector3 mousePosition;
-        public static int touchCount;
-        public static readonly HashSet<int> ButtonsHeld = new HashSet<int>(), ButtonsDown = new HashSet<int>(), ButtonsUp = new HashSet<int>();
-        public static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();
-        public static bool GetMouseButton(int b) => ButtonsHeld.Contains(b);
-        public static bool GetMouseButtonDown(int b) => ButtonsDown.Contains(b);
-        public static bool GetMouseButtonUp(int b) => ButtonsUp.Contains(b);
-        public static bool GetKeyDown(KeyCode k) => KeysDown.Contains(k);
     }
 
     // Camera is ignored: screen points and world positions are the same here.

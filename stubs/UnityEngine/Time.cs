@@ -6,7 +6,6 @@ namespace UnityEngine
         public static float time => (float)Engine.time;
         public static float deltaTime => Engine.DeltaTime * Engine.timeScale;
         public static float unscaledTime => (float)Engine.unscaledTime;
-        public static float unscaledDeltaTime => Engine.DeltaTime;
         public static float realtimeSinceStartup => (float)Engine.unscaledTime;
         public static float timeScale { get => Engine.timeScale; set => Engine.timeScale = value; }
         public static int frameCount => Engine.frameCount;
