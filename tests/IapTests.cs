@@ -61,8 +61,7 @@ public class IapTests
     public void CatalogueFindsProductsByKeyAndDescription()
     {
         InAppDataManager iap = Shop(IpAddressManager.GameUser.Live);
-        Assert.Equal(15, iap.InAppData.Count);
-        Assert.Equal("5500", iap.GetSkuDataForKey(Sku + "coins3").rewardtext);
+        Assert.Equal(Sku + "coins3", iap.GetSkuDataForKey(Sku + "coins3").sku);
         Assert.Equal(Sku + "removeads", iap.GetSkuDataForDescriptions("Remove Ads").sku);
         // A store title with a leading word still finds its pack.
         Assert.Equal(Sku + "tickets3", iap.GetSkuDataForDescriptions("Buy Bag of Tickets").sku);

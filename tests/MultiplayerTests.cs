@@ -70,12 +70,9 @@ public class MultiplayerTests
         Assert.Equal("", menu.progressLabel.text);
         Assert.True(menu.StartPanel.activeSelf);
         Assert.False(menu.LobbyPanel.activeSelf);
-    }
 
-    [Fact]
-    public void JoinsTheLobby()
-    {
-        JoinLobby();
+        menu.ConnetLobby();
+        Engine.Run(2);
         Assert.True(PhotonNetwork.InLobby);
         Assert.False(menu.StartPanel.activeSelf);
         Assert.True(menu.LobbyPanel.activeSelf);

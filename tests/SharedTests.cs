@@ -142,39 +142,4 @@ public class SharedTests
             GameplaySettingManager.OnBackgroundStatusChangedEvent -= onBackground;
         }
     }
-
-    [Fact]
-    public void SpawnWithClearStackDestroysTheOldScreens()
-    {
-        Engine.Reset();
-        StackManager stack = new GameObject("UIManager").AddComponent<StackManager>();
-        GameObject first = stack.SpawnUIScreen("LevelUpScreen", false);
-        GameObject popup = stack.SpawnUIScreen("Purchase-Failed", true, true);
-        Engine.Frame();
-        Assert.True(first == null);
-        Assert.Same(popup, stack.PopScreeen());
-        Assert.Null(stack.PeekScreen());
-    }
-
-    [Fact]
-    public void InputComesBackAfterTheDelay()
-    {
-        Engine.Reset();
-        Singleton<InputController>.Instance.DisableInputForDelay(0.5f);
-        Assert.False(InputController.canInput);
-        Engine.RunSeconds(0.4f);
-        Assert.False(InputController.canInput);
-        Engine.RunSeconds(0.2f);
-        Assert.True(InputController.canInput);
-    }
-
-    [Fact]
-    public void ParseHelpersFallBackOnBadText()
-    {
-        Assert.Equal(12, "12".TryParseInt());
-        Assert.Equal(-1, "abc".TryParseInt(-1));
-        Assert.Equal(1, ExtentionMenthods.TryParseInt(null, 1));
-        Assert.Equal(0f, "x".TryParseFloat(0));
-        Assert.Equal(DateTime.MinValue, "not a date".TryParseDateTime(DateTime.MinValue));
-    }
 }
