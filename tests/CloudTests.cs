@@ -2,59 +2,26 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Amazon;
-using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
-using Amazon.Runtime;
 using UnityEngine;
 using Xunit;
+using static Cloud;
 
 // Cloud profile sync against moto (stubs/services.sh start); records are read back with the real SDK.
 public class CloudTests : IDisposable
 {
-    static readonly string Installs = Path.Combine(Path.GetTempPath(), "cloud-tests");
     readonly string dataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+    readonly string install = Path.Combine(Path.GetTempPath(), "cloud-tests", Guid.NewGuid().ToString());
+
+    public CloudTests() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", install);
 
     public void Dispose()
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
-        Directory.Delete(Installs, true);
+        Directory.Delete(install, true);
     }
 
-    static readonly AmazonDynamoDBClient Db = new AmazonDynamoDBClient(new BasicAWSCredentials("test", "test"), RegionEndpoint.USEast1);
-
-    static string NewId() => "us-east-1:" + Guid.NewGuid();
-
-    static AttributeValue N(int n) => new AttributeValue { N = n.ToString() };
-
-    static Dictionary<string, AttributeValue> Item(string id, string table = "jigsaw_userprofile", string key = "UniqueId")
-        => Db.GetItemAsync(table, new Dictionary<string, AttributeValue> { { key, new AttributeValue(id) } }).Result.Item;
-
-    static void Put(Dictionary<string, AttributeValue> item, string table = "jigsaw_userprofile") => Db.PutItemAsync(table, item).Wait();
-
-    static Dictionary<string, AttributeValue> Profile(string id, int rank, int xp = 0) => new Dictionary<string, AttributeValue>
-    {
-        { "UniqueId", new AttributeValue(id) }, { "UserRank", N(rank) }, { "currentLevelAchievedExPoints", N(xp) },
-        { "CoinBalance", N(700) }, { "CoinsToAdd", N(50) }, { "UnlockAvtarId", new AttributeValue("1") }, { "AvtarId", N(1) }, { "TimeModeWins", N(4) }
-    };
-
-    // The game's start on a fresh install (or a known one): the profile, then DataBaseManager, whose Start sets the sync going.
-    static DataBaseManager StartGame(string knownId = null, Action<UserProfileData> local = null)
-    {
-        Engine.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Installs, Guid.NewGuid().ToString()));
-        if (knownId != null)
-        {
-            PlayerPrefs.SetString("UserUniqueId", knownId);
-            PlayerPrefs.SetInt("IsDataInserted", 1);
-        }
-        new GameObject("UserProfile").AddComponent<UserProfile>();
-        new GameObject("DiscoveryScreenManager").AddComponent<DiscoveryScreenManager>();
-        local?.Invoke(UserProfile.Instance.userData);
-        DataBaseManager db = new GameObject("DataBaseManager").AddComponent<DataBaseManager>();
-        Engine.RunUntilIdle();
-        return db;
-    }
+    static Dictionary<string, AttributeValue> Item(string id) => Get("jigsaw_userprofile", ("UniqueId", S(id)));
 
     [Fact]
     public void FirstStartInsertsTheProfile()
@@ -73,8 +40,7 @@ public class CloudTests : IDisposable
     public void LaterStartLoadsAndMergesByRankAndXp()
     {
         // Higher cloud rank: the cloud profile comes down, pending coins are credited and written back.
-        string ahead = NewId();
-        Put(Profile(ahead, 5));
+        string ahead = Profile(5, ("CoinsToAdd", N(50)), ("TimeModeWins", N(4)));
         StartGame(ahead);
         Assert.Equal(5, UserProfile.Instance.userData.UserRank);
         Assert.Equal(750, UserProfile.Instance.userData.CoinBalance);
@@ -83,9 +49,8 @@ public class CloudTests : IDisposable
         Assert.Equal("0", Item(ahead)["CoinsToAdd"].N);
 
         // Same rank, more XP on the device: the local profile goes up.
-        string behind = NewId();
-        Put(Profile(behind, 1, 3));
-        StartGame(behind, local => { local.UserRank = 1; local.currentLevelAchievedExPoints = 9; local.CoinBalance = 40; });
+        string behind = Profile(1, ("currentLevelAchievedExPoints", N(3)), ("CoinsToAdd", N(50)));
+        StartGame(behind, local: local => { local.UserRank = 1; local.currentLevelAchievedExPoints = 9; local.CoinBalance = 40; });
         Assert.Equal("9", Item(behind)["currentLevelAchievedExPoints"].N);
         Assert.Equal(90, UserProfile.Instance.userData.CoinBalance);
     }
@@ -157,7 +122,7 @@ public class CloudTests : IDisposable
         db.UpdateUserPurchaseData(1);
         Engine.RunUntilIdle();
         Assert.Equal(DataBaseManager.RequestStatus.Success, status);
-        Dictionary<string, AttributeValue> item = Item(order, "jigsaw_userpurchase", "Order_Id");
+        Dictionary<string, AttributeValue> item = Get("jigsaw_userpurchase", ("Order_Id", S(order)));
         Assert.Equal(db.UniqueId, item["Unique_Id"].S);
         Assert.Equal("com.lannolin.jigsaw.puzzles.coins1", item["Sku"].S);
         Assert.Equal("Consumable", item["InAppType"].S);
@@ -167,7 +132,7 @@ public class CloudTests : IDisposable
     [Fact]
     public void GetAllConstantsValuesFlagsAnAvailableUpdate()
     {
-        Put(new Dictionary<string, AttributeValue> { { "ConstantName", new AttributeValue("Google_Update_Version") }, { "ConstantValue", new AttributeValue("999.9") } }, "Jigsaw_Constants");
+        Put("Jigsaw_Constants", new Dictionary<string, AttributeValue> { { "ConstantName", S("Google_Update_Version") }, { "ConstantValue", S("999.9") } });
         try
         {
             StartGame();
@@ -177,25 +142,16 @@ public class CloudTests : IDisposable
         }
         finally
         {
-            Db.DeleteItemAsync("Jigsaw_Constants", new Dictionary<string, AttributeValue> { { "ConstantName", new AttributeValue("Google_Update_Version") } }).Wait();
+            Db.DeleteItemAsync("Jigsaw_Constants", new Dictionary<string, AttributeValue> { { "ConstantName", S("Google_Update_Version") } }).Wait();
         }
     }
 
     [Fact]
     public void CheckIfUserProfileExistAndGetFriendDetailsAfterAFacebookIdIsSet()
     {
-        string fb = "fb" + Guid.NewGuid(), friend = "fb" + Guid.NewGuid(), low = NewId(), high = NewId();
-        Dictionary<string, AttributeValue> best = Profile(high, 7);
-        best["FacebookId"] = new AttributeValue(fb);
-        best["Level_7_Tournament_Retries"] = N(2);
-        Put(best);
-        Dictionary<string, AttributeValue> other = Profile(low, 3);
-        other["FacebookId"] = new AttributeValue(fb);
-        Put(other);
-        Dictionary<string, AttributeValue> pal = Profile(NewId(), 9);
-        pal["FacebookId"] = new AttributeValue(friend);
-        pal["UserNickName"] = new AttributeValue("Pal");
-        Put(pal);
+        string fb = "fb" + Guid.NewGuid(), friend = "fb" + Guid.NewGuid();
+        string high = Profile(7, ("FacebookId", S(fb)), ("Level_7_Tournament_Retries", N(2))), low = Profile(3, ("FacebookId", S(fb)));
+        Profile(9, ("FacebookId", S(friend)), ("UserNickName", S("Pal")));
 
         DataBaseManager db = StartGame();
         FacebookManager facebook = Singleton<FacebookManager>.Instance;
@@ -222,7 +178,7 @@ public class CloudTests : IDisposable
         // A device whose advertising id DevicesInfo lists is a test device; a new device with an id of its own is not.
         string adId = Environment.GetEnvironmentVariable("UNITY_ADVERTISING_ID");
         string listed = "test-device-" + Guid.NewGuid();
-        Put(new Dictionary<string, AttributeValue> { { "AdvertiseId", new AttributeValue(listed) } }, "DevicesInfo");
+        Put("DevicesInfo", new Dictionary<string, AttributeValue> { { "AdvertiseId", S(listed) } });
         Environment.SetEnvironmentVariable("UNITY_ADVERTISING_ID", listed);
         try
         {
@@ -233,7 +189,7 @@ public class CloudTests : IDisposable
         finally
         {
             Environment.SetEnvironmentVariable("UNITY_ADVERTISING_ID", adId);
-            Db.DeleteItemAsync("DevicesInfo", new Dictionary<string, AttributeValue> { { "AdvertiseId", new AttributeValue(listed) } }).Wait();
+            Db.DeleteItemAsync("DevicesInfo", new Dictionary<string, AttributeValue> { { "AdvertiseId", S(listed) } }).Wait();
         }
         DataBaseManager other = StartGame();
         Assert.Equal(0, PlayerPrefs.GetInt("isLocalTestDevice", -1));
@@ -256,11 +212,10 @@ public class CloudTests : IDisposable
     [Fact]
     public void WithNoConnectionNothingIsSent()
     {
-        string known = NewId();
-        Put(Profile(known, 5));
+        string known = Profile(5);
         try
         {
-            DataBaseManager db = StartGame(known, local => Application.internetReachability = NetworkReachability.NotReachable);
+            DataBaseManager db = StartGame(known, local: local => Application.internetReachability = NetworkReachability.NotReachable);
             UserProfile.Instance.userData.CoinBalance = 5;
             db.UpdateUserProfileData(UserProfile.Instance.userData);
             db.UpdateNickNameData();

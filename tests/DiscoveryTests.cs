@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Amazon;
-using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
 using Amazon.Runtime;
 using Amazon.S3;
@@ -17,9 +16,7 @@ using Xunit;
 // Discovery categories against moto (stubs/services.sh start): categories, images and files are put there with the real SDK.
 public class DiscoveryTests : IDisposable
 {
-    static readonly BasicAWSCredentials Keys = new BasicAWSCredentials("test", "test");
-    static readonly AmazonDynamoDBClient Db = new AmazonDynamoDBClient(Keys, RegionEndpoint.USEast1);
-    static readonly AmazonS3Client S3 = new AmazonS3Client(Keys, new AmazonS3Config { RegionEndpoint = RegionEndpoint.USEast1, ForcePathStyle = true });
+    static readonly AmazonS3Client S3 = new AmazonS3Client(new BasicAWSCredentials("test", "test"), new AmazonS3Config { RegionEndpoint = RegionEndpoint.USEast1, ForcePathStyle = true });
     const string Bucket = "jigsaw-puzzle-content";
     readonly string dataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
     readonly string install = Path.Combine(Path.GetTempPath(), "discovery-tests", Guid.NewGuid().ToString());
@@ -28,13 +25,14 @@ public class DiscoveryTests : IDisposable
 
     public DiscoveryTests()
     {
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", install);
         Put(S3Key: "CategoryLocalization.xml", bytes: System.Text.Encoding.UTF8.GetBytes(
             "<CategoryLocalization><Category name=\"Animals\" fr=\"Animaux\"/><Category name=\"Cities\" fr=\"Villes\"/></CategoryLocalization>"));
         Category(animals, "Animals", "Normal");
         Category(cities, "Cities", "Special");
         Put("Discovery/" + animals + "/Thumbnail/p1.jpg", Jpeg(30));
-        Db.PutItemAsync("jigsaw_discovery_images", Row(animals, "p1")).Wait();
-        Db.PutItemAsync("jigsaw_discovery_images", Row(animals, "p2")).Wait();
+        Cloud.Put("jigsaw_discovery_images", Row(animals, "p1"));
+        Cloud.Put("jigsaw_discovery_images", Row(animals, "p2"));
     }
 
     public void Dispose()
@@ -57,26 +55,7 @@ public class DiscoveryTests : IDisposable
         row["CategoryName"] = new AttributeValue(name);
         row["CategoryType"] = new AttributeValue(type);
         row["CategoryUpdateDate"] = new AttributeValue("2030-01-01 00:00:00");
-        Db.PutItemAsync("jigsaw_discovery_category", row).Wait();
-    }
-
-    // The menu as the start builds it: profile, discovery manager, the discovery screen on the stack, then
-    // DataBaseManager, whose start fetches the categories and their names.
-    void StartGame(string language = "en")
-    {
-        Engine.Reset();
-        InputController.canInput = true;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", install);
-        PlayerPrefs.SetInt("launchCount", 1);
-        PlayerPrefs.SetInt("LastSelectedLanguage", (int)Enum.Parse<LocaleManager_Balloon.Locales>(language, true));
-        new GameObject("UserProfile").AddComponent<UserProfile>();
-        new GameObject("DiscoveryScreenManager").AddComponent<DiscoveryScreenManager>();
-        StackManager stack = new GameObject("UIManager").AddComponent<StackManager>();
-        DiscoveryScreen discovery = new GameObject("DiscoveryScreen", typeof(RectTransform)).AddComponent<DiscoveryScreen>();
-        discovery.transform.SetParent(stack.UICanvas.transform, false);
-        stack.PushScreen(discovery.gameObject);
-        new GameObject("DataBaseManager").AddComponent<DataBaseManager>();
-        Engine.RunUntilIdle();
+        Cloud.Put("jigsaw_discovery_category", row);
     }
 
     // The All-puzzles tab: its screen (the prefab holds the grid and a hidden tile template) opens over the
@@ -110,9 +89,10 @@ public class DiscoveryTests : IDisposable
     [Fact]
     public void GridShowsOneLocalizedTilePerCategory()
     {
-        StartGame("fr");
+        // Not the first launch, with French chosen before.
+        Cloud.StartGame(prefs: new Dictionary<string, object> { { "launchCount", 1 }, { "LastSelectedLanguage", (int)LocaleManager_Balloon.Locales.FR } });
         OpenGrid();
-        int categories = Db.ScanAsync(new ScanRequest("jigsaw_discovery_category")).Result.Items.Count;
+        int categories = Cloud.Db.ScanAsync(new ScanRequest("jigsaw_discovery_category")).Result.Items.Count;
         Assert.Equal(categories, grid.PhotoContent.childCount);
         Assert.Equal(cities, Tile(cities).GetComponent<ImageDetails>().CategoryId);
         Assert.Equal("Animaux", Tile(animals).Find("txt-image-name").GetComponent<Text>().text);
@@ -122,7 +102,7 @@ public class DiscoveryTests : IDisposable
     [Fact]
     public void TileInViewLoadsItsThumbnailFromTheBucketThenFromTheCache()
     {
-        StartGame();
+        Cloud.StartGame();
         OpenGrid();
         ComesIntoView(Tile(animals));
         Engine.RunUntilIdle();
@@ -133,7 +113,7 @@ public class DiscoveryTests : IDisposable
         Assert.Equal(Jpeg(30).Reverse(), kept);
 
         S3.DeleteObjectAsync(Bucket, "Discovery/" + animals + "/Thumbnail/p1.jpg").Wait();
-        StartGame();
+        Cloud.StartGame();
         OpenGrid();
         ComesIntoView(Tile(animals));
         Engine.RunUntilIdle();
@@ -144,7 +124,7 @@ public class DiscoveryTests : IDisposable
     [Fact]
     public void TappingACategoryOpensNewArrivalScreenWithItsPictures()
     {
-        StartGame();
+        Cloud.StartGame();
         OpenGrid();
         grid.OnPhotoContentButtonPressed(Tile(animals));
         Engine.RunUntilIdle();
@@ -162,7 +142,7 @@ public class DiscoveryTests : IDisposable
     [Fact]
     public void WithNoConnectionTappingOpensConnectionLostOnce()
     {
-        StartGame();
+        Cloud.StartGame();
         OpenGrid();
         Application.internetReachability = NetworkReachability.NotReachable;
         grid.OnPhotoContentButtonPressed(Tile(animals));
@@ -178,7 +158,7 @@ public class DiscoveryTests : IDisposable
     [Fact]
     public void BackArrowClosesTheGridAndShowsTheDiscoveryScreenAgain()
     {
-        StartGame();
+        Cloud.StartGame();
         GameObject under = StackManager.Instance.PeekScreen();
         OpenGrid();
         Assert.Equal(0f, DiscoveryScreen.Instance.otherScreen.alpha);
@@ -196,7 +176,7 @@ public class DiscoveryTests : IDisposable
     {
         Put("Discovery/" + cities + "/Special/Background.jpg", Jpeg(40));
         Put("Discovery/" + cities + "/Special/FR.jpg", Jpeg(20));
-        StartGame();
+        Cloud.StartGame();
         Assert.Contains(DiscoveryScreenManager.Instance.DiscoveryCountryCategoryList, c => c.CategoryId == cities);
         // The special tile as its prefab holds it: its own Image and the flag Image.
         DisSpecialBg special = new GameObject("SpecialTile", typeof(RectTransform), typeof(Image)).AddComponent<DisSpecialBg>();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
 using LannoLin.Controllers;
 using UnityEngine;
@@ -49,12 +48,8 @@ public class IapTests
     // The purchase row the game saved in the cloud table (moto), or null.
     static Dictionary<string, AttributeValue> Recorded(string orderId)
     {
-        using (AmazonDynamoDBClient client = new AmazonDynamoDBClient())
-        {
-            Dictionary<string, AttributeValue> key = new Dictionary<string, AttributeValue> { { "Order_Id", new AttributeValue(orderId) } };
-            Dictionary<string, AttributeValue> row = client.GetItemAsync(DataBaseManager.Instance.UserPurchaseTableName, key).Result.Item;
-            return row != null && row.Count > 0 ? row : null;
-        }
+        Dictionary<string, AttributeValue> row = Cloud.Get(DataBaseManager.Instance.UserPurchaseTableName, ("Order_Id", Cloud.S(orderId)));
+        return row != null && row.Count > 0 ? row : null;
     }
 
     [Fact]
@@ -166,11 +161,7 @@ public class IapTests
             Assert.Equal(new[] { "JA" }, received);
             Assert.Equal("JA", Singleton<DataManagerScript>.Instance.CountryCode);
             Assert.Equal("JA", iap.getLanguageFromCurrancyCode());
-            using (AmazonDynamoDBClient client = new AmazonDynamoDBClient())
-            {
-                Dictionary<string, AttributeValue> key = new Dictionary<string, AttributeValue> { { "UniqueId", new AttributeValue(DataBaseManager.Instance.UniqueId) } };
-                Assert.Equal("JA", client.GetItemAsync("jigsaw_userprofile", key).Result.Item["CountryCode"].S);
-            }
+            Assert.Equal("JA", Cloud.Get("jigsaw_userprofile", ("UniqueId", Cloud.S(DataBaseManager.Instance.UniqueId)))["CountryCode"].S);
             Assert.Equal("EL", iap.GetcountryFromAlphaCode("GR"));
             Assert.Equal("MS", iap.GetcountryFromAlphaCode("SG"));
         }

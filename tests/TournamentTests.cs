@@ -2,20 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Amazon;
-using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
-using Amazon.Runtime;
 using LannoLin.Controllers;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Cloud;
 
 // Weekly and level tournaments against moto (stubs/services.sh start), with rows put in by the real SDK.
 public class TournamentTests : IDisposable
 {
-    static readonly AmazonDynamoDBClient Db = new AmazonDynamoDBClient(new BasicAWSCredentials("test", "test"), RegionEndpoint.USEast1);
     static readonly string[] Leagues = { "Brass", "Bronze", "Silver", "Gold", "Platinum", "Amethyst", "Sapphire", "Emerald", "Ruby", "Diamond" };
     static readonly string[] KeptPrefs = { "UserUniqueId", "IsDataInserted", "Weekly_TournamentStartTime", "Weekly_TournamentEndTime", "Weekly_TournamentId",
         "Weekly_RewardWorld", "Weekly_TournamentLeagueName", "Weekly_TournamentTotalScore", "Weekly_IsClaim", "WeeklyCompetitionReaward", "LevelTournamentId",
@@ -23,18 +20,14 @@ public class TournamentTests : IDisposable
     readonly string dataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
     readonly string myPath = Path.Combine(Path.GetTempPath(), "tournament-tests", Guid.NewGuid().ToString());
 
+    public TournamentTests() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", myPath);
+
     public void Dispose() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
 
-    static AttributeValue S(string s) => new AttributeValue(s);
-    static AttributeValue N(int n) => new AttributeValue { N = n.ToString() };
     static string Time(double days) => DateTime.UtcNow.AddDays(days).ToString("yyyy-MM-dd HH':'mm':'ss");
     static int NewId() => new System.Random().Next(1, 1000000000);
     // A start time of its own, so the slot rows of another test or run are not in its leaderboards.
     static string Start(int id, double days) => Time(days - id % 10000 / 1e5);
-    static void Put(string table, Dictionary<string, AttributeValue> item) => Db.PutItemAsync(table, item).Wait();
-
-    static Dictionary<string, AttributeValue> Get(string table, params (string, AttributeValue)[] key)
-        => Db.GetItemAsync(table, key.ToDictionary(k => k.Item1, k => k.Item2)).Result.Item;
 
     static Dictionary<string, AttributeValue> Slot(string start, string id) => Get("jigsaw_weeklytournamentslot", ("TournamentStartTime", S(start)), ("Unique_id", S(id)));
 
@@ -42,14 +35,6 @@ public class TournamentTests : IDisposable
     {
         foreach (var item in Db.ScanAsync(new ScanRequest(table)).Result.Items)
             Db.DeleteItemAsync(table, new Dictionary<string, AttributeValue> { { key, item[key] } }).Wait();
-    }
-
-    static string Profile(int rank)
-    {
-        string id = "us-east-1:" + Guid.NewGuid();
-        Put("jigsaw_userprofile", new Dictionary<string, AttributeValue> { { "UniqueId", S(id) }, { "UserRank", N(rank) }, { "CoinBalance", N(700) },
-            { "TicketBalance", N(10) }, { "AvtarId", N(1) }, { "UnlockAvtarId", S("1") }, { "UserName", S("Kim") } });
-        return id;
     }
 
     // Each league wins tickets: 10 for first place, 5 up to the second; the world list coins: 500 first, 200 up to the third.
@@ -68,30 +53,6 @@ public class TournamentTests : IDisposable
         { "Id", N(id) }, { "EventType", S(type) }, { "StartDate", S(Time(-1)) }, { "EndDate", S(Time(1)) }, { "Rewards", S(rewards) },
         { "TotalUsers", N(0) }, { "UserLimit", N(50) }, { "GoogleExcludeVersions", S(exclude + ",0.0.1") }
     });
-
-    // The menu as the start builds it: managers, the episode screen at the bottom of the stack, then the cloud.
-    DataBaseManager StartGame(string knownId = null, Dictionary<string, object> prefs = null)
-    {
-        Engine.Reset();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", myPath);
-        foreach (var p in prefs ?? new Dictionary<string, object>())
-        {
-            if (p.Value is int i) PlayerPrefs.SetInt(p.Key, i); else PlayerPrefs.SetString(p.Key, (string)p.Value);
-        }
-        if (knownId != null)
-        {
-            PlayerPrefs.SetString("UserUniqueId", knownId);
-            PlayerPrefs.SetInt("IsDataInserted", 1);
-        }
-        GameObject managers = new GameObject("Managers");
-        managers.AddComponent<UserProfile>();
-        managers.AddComponent<DiscoveryScreenManager>();
-        managers.AddComponent<StackManager>();
-        StackManager.Instance.PushScreen(new GameObject("EpisodeScreen").AddComponent<EpisodeScreen>().gameObject);
-        DataBaseManager db = new GameObject("DataBaseManager").AddComponent<DataBaseManager>();
-        Engine.RunUntilIdle();
-        return db;
-    }
 
     static Dictionary<string, object> Keep() => KeptPrefs.Where(PlayerPrefs.HasKey)
         .ToDictionary(k => k, k => PlayerPrefs.GetString(k, null) ?? (object)PlayerPrefs.GetInt(k));
