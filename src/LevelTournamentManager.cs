@@ -2,14 +2,12 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The running level tournament: win its 7 (or 15) tournament levels in a row. A lost level, or one left
-/// unfinished when the app was closed, sets the progress back to 0 and counts a retry. Rewards tied to a
-/// level (Level_15) come on reaching it, the others when the last level is won.
+/// The running level tournament and the player's progress in it. A level left unfinished when the app
+/// was closed sets the progress back to 0 and counts a retry.
 /// </summary>
 public class LevelTournamentManager : Singleton<LevelTournamentManager>
 {
     public LevelTournamentData CurrentTournamentDetails;
-    LevelTournamentDetails tournament;
 
     public void StartLevelTournament(LevelTournamentDetails details)
     {
@@ -17,7 +15,6 @@ public class LevelTournamentManager : Singleton<LevelTournamentManager>
         // A full event takes no new players.
         if (isNewEvent && details.TotalUsers >= details.UserLimit)
             return;
-        tournament = details;
         CurrentTournamentDetails = new LevelTournamentData
         {
             rewards = DataBaseManager.Instance.GetRewardsList(details.Rewards.Split(',')),
@@ -49,46 +46,11 @@ public class LevelTournamentManager : Singleton<LevelTournamentManager>
             Singleton<TournamentManager>.Instance.CurrentActiveTournaments.Remove(CurrentTournamentDetails.tournamentType);
         }
         CurrentTournamentDetails = null;
-        tournament = null;
     }
 
     public int GetCurrentProgressStatus()
     {
         return PlayerPrefs.GetInt("LevelTournamentProgress", 0);
-    }
-
-    public void OnTournamentLevelStarted()
-    {
-        PlayerPrefs.SetInt("LevelTournamentLevelStarted", 1);
-    }
-
-    public void OnTournamentLevelFinished(bool won)
-    {
-        PlayerPrefs.SetInt("LevelTournamentLevelStarted", 0);
-        if (!won)
-        {
-            LoseProgress();
-            return;
-        }
-        int progress = GetCurrentProgressStatus() + 1;
-        PlayerPrefs.SetInt("LevelTournamentProgress", progress);
-        bool isLastLevel = progress == (CurrentTournamentDetails.tournamentType == TournamentTypes.Level_15 ? 15 : 7);
-        foreach (RewardDetails reward in CurrentTournamentDetails.rewards)
-        {
-            bool onTrack = reward.rewardLevel != 0 && CurrentTournamentDetails.tournamentType == TournamentTypes.Level_15;
-            if (onTrack ? reward.rewardLevel == progress : isLastLevel)
-            {
-                Singleton<TournamentManager>.Instance.GiveReward(reward);
-            }
-        }
-        if (isLastLevel)
-        {
-            // Done for this event until it ends; the server is told now, or at the next start if this fails.
-            PlayerPrefs.SetInt("LevelTournamentCompleted", 1);
-            PlayerPrefs.SetString("LevelTournamentStatus", tournament.EndDate);
-            DataBaseManager.Instance.UpdateLevelTournamentCompleteUser(tournament.Id.ToString());
-            StopTournament();
-        }
     }
 
     // A level left unfinished when the app was closed counts as lost.

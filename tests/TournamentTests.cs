@@ -240,46 +240,6 @@ public class TournamentTests : IDisposable
     }
 
     [Fact]
-    public void LevelTournamentCountsPlayersRetriesAndCompletion()
-    {
-        Clear("jigsaw_level_tournament", "Id");
-        int id = NewId();
-        string me = Profile(5);
-        PutLevel(id, "Level_7", "coin_100_0,morecoins_50@2_0");
-        StartGame(me);
-        LevelTournamentManager manager = Singleton<LevelTournamentManager>.Instance;
-        manager.OnTournamentLevelStarted();
-        manager.OnTournamentLevelFinished(true);
-        manager.OnTournamentLevelStarted();
-        manager.OnTournamentLevelFinished(false);
-        Assert.Equal((0, 1, 1), (manager.GetCurrentProgressStatus(), PlayerPrefs.GetInt("TournamentRetries"), PlayerPrefs.GetInt("IsPlayerResetProgressAvailable")));
-        manager.OnTournamentLevelStarted();
-        manager.OnTournamentLevelFinished(true);
-        manager.OnTournamentLevelStarted();
-
-        // The app was closed during a level: the next start counts it lost and shows the loss screen.
-        StartGame(me, Keep());
-        manager = Singleton<LevelTournamentManager>.Instance;
-        Assert.Equal((0, 2), (manager.GetCurrentProgressStatus(), PlayerPrefs.GetInt("TournamentRetries")));
-        Assert.Equal("LevelTournament_Loss", StackManager.Instance.PeekScreen().name);
-        Assert.Equal("1", Get("jigsaw_level_tournament", ("Id", N(id)))["TotalUsers"].N);
-        Assert.Equal("1", Get("jigsaw_userprofile", ("UniqueId", S(me)))["Level_7"].N);
-
-        for (int level = 0; level < 7; level++)
-        {
-            manager.OnTournamentLevelStarted();
-            manager.OnTournamentLevelFinished(true);
-        }
-        Engine.RunUntilIdle();
-        Dictionary<string, AttributeValue> profile = Get("jigsaw_userprofile", ("UniqueId", S(me)));
-        Assert.Equal("1", Get("jigsaw_level_tournament", ("Id", N(id)))["Total_Completed"].N);
-        Assert.Equal(("2", "2"), (profile["Level_7_Tournament_Retries"].N, profile["Level_7_Tournament_Total_Retries"].N));
-        Assert.Equal((0, 0), (PlayerPrefs.GetInt("TournamentRetries"), PlayerPrefs.GetInt("LevelTournamentCompleted")));
-        Assert.Equal((800, 50), (UserProfile.Instance.userData.CoinBalance, PlayerPrefs.GetInt("MoreCoinsPercentage")));
-        Assert.Null(manager.CurrentTournamentDetails);
-    }
-
-    [Fact]
     public void MoreCoinsTimerResumesAfterARestartAndEndsTheBonus()
     {
         StartGame();
