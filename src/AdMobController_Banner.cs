@@ -1,9 +1,8 @@
 using System;
-using GoogleMobileAds.Api;
 using UnityEngine;
 
 /// <summary>
-/// AdMob bottom banner. No ads here: nothing in the game requests a banner, so bannerView stays null and
+/// AdMob bottom banner. No ads here: nothing in the game requests a banner, so there is none to hide and
 /// isShowBannerCalled stays as set.
 /// </summary>
 public class AdMobController_Banner : Singleton<AdMobController_Banner>
@@ -12,13 +11,7 @@ public class AdMobController_Banner : Singleton<AdMobController_Banner>
 
     public bool isShowBannerCalled;
 
-    BannerView bannerView;
-
     public void HideBanner()
     {
-        if (bannerView != null)
-        {
-            bannerView.Hide();
-        }
     }
 }
