@@ -18,15 +18,18 @@ public class MoreCoinsRewardTimer : Singleton<MoreCoinsRewardTimer>
 
     void Update()
     {
-        if (!isRunning)
-            return;
-        RemainingTime -= Time.deltaTime;
-        if (RemainingTime <= 0)
+        if (isRunning && CountDown(ref RemainingTime))
         {
             isRunning = false;
-            RemainingTime = 0;
             PlayerPrefs.DeleteKey("MoreCoinsPercentage");
             PlayerPrefs.DeleteKey("MoreCoinsTimerEndTime");
         }
+    }
+
+    // Takes the frame's time off a countdown; true once it has run out (it stays at 0).
+    public static bool CountDown(ref double remainingTime)
+    {
+        remainingTime = Math.Max(0, remainingTime - Time.deltaTime);
+        return remainingTime == 0;
     }
 }

@@ -15,13 +15,9 @@ public class WeeklyTournamentTimerController : Singleton<WeeklyTournamentTimerCo
 
     void Update()
     {
-        if (!isRunning)
-            return;
-        TournamentRemainingTime -= Time.deltaTime;
-        if (TournamentRemainingTime <= 0)
+        if (isRunning && MoreCoinsRewardTimer.CountDown(ref TournamentRemainingTime))
         {
             isRunning = false;
-            TournamentRemainingTime = 0;
             Singleton<WeeklyTournamentController>.Instance.IsWeeklyTournamentComplete = true;
             Singleton<WeeklyTournamentController>.Instance.InitTournament();
         }
