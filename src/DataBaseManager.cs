@@ -523,17 +523,25 @@ public partial class DataBaseManager : MonoBehaviour
             PlayerPrefs.SetInt("IsImageDownloaded", 1);
             return;
         }
-        S3Client.GetObjectAsync(S3BucketName, "MultiplayerImages/" + PlayerPrefs.GetInt("MultiplayerImageSlot", 0) + "/MultiPlayer_" + image + ".jpg", (result) =>
+        DownloadSprite("MultiplayerImages/" + PlayerPrefs.GetInt("MultiplayerImageSlot", 0) + "/MultiPlayer_" + image + ".jpg", (sprite, bytes) =>
+        {
+            sprite.name = "MultiPlayer_" + image;
+            Singleton<DataManagerScript>.Instance.multiPlayerImages.Add(sprite);
+            PlayerPrefs.SetInt("CurrentlyDownloadedMultiplayerImage", image);
+            DownLoadMultiplayerPuzzleImage();
+        });
+    }
+
+    // The bucket's object at key as a sprite, with its bytes.
+    void DownloadSprite(string key, Action<Sprite, byte[]> onLoaded)
+    {
+        S3Client.GetObjectAsync(S3BucketName, key, (result) =>
         {
             if (result.Exception == null)
             {
                 System.IO.MemoryStream bytes = new System.IO.MemoryStream();
                 result.Response.ResponseStream.CopyTo(bytes);
-                Sprite sprite = DiscoveryScreenManager.CreateSprite(bytes.ToArray());
-                sprite.name = "MultiPlayer_" + image;
-                Singleton<DataManagerScript>.Instance.multiPlayerImages.Add(sprite);
-                PlayerPrefs.SetInt("CurrentlyDownloadedMultiplayerImage", image);
-                DownLoadMultiplayerPuzzleImage();
+                onLoaded(DiscoveryScreenManager.CreateSprite(bytes.ToArray()), bytes.ToArray());
             }
         });
     }
@@ -622,19 +630,13 @@ public partial class DataBaseManager : MonoBehaviour
     // Bucket "Discovery/<path>" to persistentDataPath/Discovery/<path>, stored byte-reversed (as the readers undo it).
     public void DownloadDiscoveryFile(string path, Action<Sprite> onLoaded)
     {
-        S3Client.GetObjectAsync(S3BucketName, "Discovery/" + path, (result) =>
+        DownloadSprite("Discovery/" + path, (sprite, bytes) =>
         {
-            if (result.Exception == null)
-            {
-                System.IO.MemoryStream bytes = new System.IO.MemoryStream();
-                result.Response.ResponseStream.CopyTo(bytes);
-                string file = Application.persistentDataPath + "/Discovery/" + path;
-                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
-                byte[] reversed = bytes.ToArray();
-                Array.Reverse(reversed);
-                System.IO.File.WriteAllBytes(file, reversed);
-                onLoaded(DiscoveryScreenManager.CreateSprite(bytes.ToArray()));
-            }
+            string file = Application.persistentDataPath + "/Discovery/" + path;
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+            Array.Reverse(bytes);
+            System.IO.File.WriteAllBytes(file, bytes);
+            onLoaded(sprite);
         });
     }
 
