@@ -68,7 +68,11 @@ public class Messaging : MonoBehaviour {
 
 				i = i + 1 ;
 			}
-			if (data.Contains("\"coinCount\"")) { OnGiftRewardNotificationReceived(JsonUtility.FromJson<GiftNotificationData>(data)); return; }
+			if(data.Contains("\"coinCount\""))
+			{
+				OnGiftRewardNotificationReceived(JsonUtility.FromJson<GiftNotificationData>(data));
+				return;
+			}
 
 			// JsonUtility needs the ChallengeType field to serialise as the same enum value on
 			// both ends, since SendPushNotification writes it with JsonUtility.ToJson.
