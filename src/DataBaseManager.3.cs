@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 using DG.Tweening;
 
-using GoogleMobileAds.Api;
 
 using Amazon.DynamoDBv2;
 using Amazon.DynamoDBv2.Model;
