@@ -91,30 +91,25 @@ public class DiscoveryScreenManager : MonoBehaviour
     // A copy kept from before the category's update is fetched from the bucket again.
     void LoadFromPersistantPath(string path, Image image, DateTime updateTime)
     {
-        string file = Application.persistentDataPath + "/Discovery/" + path;
-        bool updated = IsCategoryUpdated("Discovery/" + path, updateTime);
-        if (!updated && File.Exists(file))
+        LoadFromPersistantPath(path, IsCategoryUpdated("Discovery/" + path, updateTime), (sprite) =>
         {
-            image.sprite = CreateSprite(File.ReadAllBytes(file).Reverse().ToArray());
-        }
-        else
-        {
-            DataBaseManager.Instance.DownloadDiscoveryFile(path, (sprite) =>
+            if (image != null)
             {
-                if (image != null)
-                {
-                    image.sprite = sprite;
-                }
-            });
-        }
+                image.sprite = sprite;
+            }
+        });
     }
 
     // A picture's thumbnail as the grid's tiles load theirs: the copy kept on the device, else from the bucket (then kept).
     public void LoadThumbnailFromPersistantPath(string categoryId, string photoId, Action<Sprite> onLoaded)
     {
-        string path = categoryId + "/Thumbnail/" + photoId + ".jpg";
+        LoadFromPersistantPath(categoryId + "/Thumbnail/" + photoId + ".jpg", false, onLoaded);
+    }
+
+    void LoadFromPersistantPath(string path, bool updated, Action<Sprite> onLoaded)
+    {
         string file = Application.persistentDataPath + "/Discovery/" + path;
-        if (File.Exists(file))
+        if (!updated && File.Exists(file))
         {
             onLoaded(CreateSprite(File.ReadAllBytes(file).Reverse().ToArray()));
         }
