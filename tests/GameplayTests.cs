@@ -231,6 +231,16 @@ public class GameplayTests : IDisposable
         Assert.Equal(200, UserProfile.CoinBalance);
         Assert.False(Background("5").isBackgroundUnlocked);
         Assert.True(StackManager.Instance.PeekScreen().GetComponent<ShopScreenCoins>().isFromNotEnoughCoins);
+
+        // Piece mode shows a passing notice instead; once it has gone, the next too-dear pick shows one again.
+        Singleton<DataManagerScript>.Instance.thisGameMode = GameMode.PieceBase;
+        UserProfile.ResetCoins(300);
+        Choose(list, "bg_3");
+        Assert.True(GameObject.Find("NotEnougCurrencyhNotification").GetComponent<NotEnougCurrencyhNotification>().isFromPurchase);
+        Engine.RunSeconds(2.1f);
+        Assert.Null(GameObject.Find("NotEnougCurrencyhNotification"));
+        Choose(list, "bg_5");
+        Assert.True(GameObject.Find("NotEnougCurrencyhNotification").GetComponent<NotEnougCurrencyhNotification>().isFromCoins);
     }
 
     [Fact]
