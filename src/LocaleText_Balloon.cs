@@ -1,4 +1,6 @@
 using UnityEngine;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -31,6 +33,10 @@ public class LocaleText_Balloon : MonoBehaviour
     /// from the original size and does not compound.
     /// </summary>
     private float textFontSize;
+    /// <summary>
+    /// The substitutions TxtID was last set with, applied again when the locale changes.
+    /// </summary>
+    private List<TextFormation_Balloon> textFormation = new List<TextFormation_Balloon>();
 
     void Awake()
     {
@@ -144,6 +150,7 @@ public class LocaleText_Balloon : MonoBehaviour
     public void SetLocaleTextID(string _txtID, float _textWrapWidth = 0)
     {
         TxtID = _txtID;
+        textFormation = new List<TextFormation_Balloon>();
         TextMesh txtMesh = GetComponent<TextMesh>();
         txtMesh.text = string.Empty;
 
@@ -159,9 +166,9 @@ public class LocaleText_Balloon : MonoBehaviour
                     textFontSize = textFontSize == 0 ? txtMesh.fontSize : textFontSize;
                     // 45 base at 90 % gives (int)40.5 = 40. A ScaleFactor of 1.1 then gives
                     // RoundToInt(44) = 44. Every entry needs a ScaleFactor attribute that
-                    // float.Parse accepts.
+                    // float.Parse accepts, written with a dot whatever the device's culture.
                     txtMesh.fontSize = (int)(textFontSize * (int)LocaleManager_Balloon.instance.currentLocaleScale / 100);
-                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value);
+                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     txtMesh.fontSize = Mathf.RoundToInt(txtMesh.fontSize * scaleFactor);
 
 
@@ -175,6 +182,7 @@ public class LocaleText_Balloon : MonoBehaviour
     public void SetLocaleFormattedTextID(string _txtID, string _replaceKey, string _replaceValue, float _textWrapWidth = 0)
     {
         TxtID = _txtID;
+        textFormation = new List<TextFormation_Balloon> { new TextFormation_Balloon(_replaceKey, _replaceValue) };
         TextMesh txtMesh = GetComponent<TextMesh>();
         txtMesh.text = string.Empty;
 
@@ -196,7 +204,7 @@ public class LocaleText_Balloon : MonoBehaviour
 
                     textFontSize = textFontSize == 0 ? txtMesh.fontSize : textFontSize;
                     txtMesh.fontSize = (int)(textFontSize * (int)LocaleManager_Balloon.instance.currentLocaleScale / 100);
-                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value);
+                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     txtMesh.fontSize = Mathf.RoundToInt(txtMesh.fontSize * scaleFactor);
 
                     TextWrapWidth = _textWrapWidth;
@@ -212,6 +220,7 @@ public class LocaleText_Balloon : MonoBehaviour
     public void SetLocaleFormattedTextID_DefaultWrap(string _txtID, string _replaceKey, string _replaceValue)
     {
         TxtID = _txtID;
+        textFormation = new List<TextFormation_Balloon> { new TextFormation_Balloon(_replaceKey, _replaceValue) };
         TextMesh txtMesh = GetComponent<TextMesh>();
         txtMesh.text = string.Empty;
 
@@ -231,7 +240,7 @@ public class LocaleText_Balloon : MonoBehaviour
 
                     textFontSize = textFontSize == 0 ? txtMesh.fontSize : textFontSize;
                     txtMesh.fontSize = (int)(textFontSize * (int)LocaleManager_Balloon.instance.currentLocaleScale / 100);
-                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value);
+                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     txtMesh.fontSize = Mathf.RoundToInt(txtMesh.fontSize * scaleFactor);
 
                     WrapText(txtMesh);
@@ -243,6 +252,7 @@ public class LocaleText_Balloon : MonoBehaviour
     public void SetLocaleFormattedTextID(string _txtID, System.Collections.Generic.List<TextFormation_Balloon> _textformation, float _textWrapWidth = 0)
     {
         TxtID = _txtID;
+        textFormation = _textformation;
         TextMesh txtMesh = GetComponent<TextMesh>();
         txtMesh.text = string.Empty;
 
@@ -269,7 +279,7 @@ public class LocaleText_Balloon : MonoBehaviour
 
                     textFontSize = textFontSize == 0 ? txtMesh.fontSize : textFontSize;
                     txtMesh.fontSize = (int)(textFontSize * (int)LocaleManager_Balloon.instance.currentLocaleScale / 100);
-                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value);
+                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     txtMesh.fontSize = Mathf.RoundToInt(txtMesh.fontSize * scaleFactor);
 
                     TextWrapWidth = _textWrapWidth;
@@ -280,11 +290,13 @@ public class LocaleText_Balloon : MonoBehaviour
     }
 
     /// <summary>
-    /// TxtID changes only when _txtID is given, and ScaleFactor is applied only then.
-    /// OnLocaleChanged re-resolves whatever TxtID is stored.
+    /// TxtID becomes _txtID, empty when none is given, and ScaleFactor is applied only with one.
+    /// OnLocaleChanged re-resolves a stored TxtID; a label without one keeps its text.
     /// </summary>
     public void SetLocaleString(string _localeString, string _txtID = "", float _textWrapWidth = 0)
     {
+        TxtID = _txtID;
+        textFormation = new List<TextFormation_Balloon>();
         TextMesh txtMesh = GetComponent<TextMesh>();
         txtMesh.text = string.Empty;
         txtMesh.text = _localeString;
@@ -294,13 +306,12 @@ public class LocaleText_Balloon : MonoBehaviour
         
         if (_txtID.Length > 0)
         {
-            TxtID = _txtID;
             XElement xStr = (from txt in LocaleManager_Balloon.instance.xDocLocale.Descendants("string") where txt.Attribute("name").Value == TxtID select txt).FirstOrDefault();
             if (xStr != null)
             {
                 if (xStr.Value != string.Empty)
                 {
-                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value);
+                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     txtMesh.fontSize = Mathf.RoundToInt(txtMesh.fontSize * scaleFactor);
                 }
             }
@@ -312,6 +323,8 @@ public class LocaleText_Balloon : MonoBehaviour
 
     public void SetLocaleFormattedString(string _localeString, string _replaceKey, string _replaceValue, string _txtID = "", float _textWrapWidth = 0)
     {
+        TxtID = _txtID;
+        textFormation = new List<TextFormation_Balloon> { new TextFormation_Balloon(_replaceKey, _replaceValue) };
         TextMesh txtMesh = GetComponent<TextMesh>();
         txtMesh.text = string.Empty;
         string tmpString = _localeString;
@@ -326,13 +339,12 @@ public class LocaleText_Balloon : MonoBehaviour
 
         if (_txtID.Length > 0)
         {
-            TxtID = _txtID;
             XElement xStr = (from txt in LocaleManager_Balloon.instance.xDocLocale.Descendants("string") where txt.Attribute("name").Value == TxtID select txt).FirstOrDefault();
             if (xStr != null)
             {
                 if (xStr.Value != string.Empty)
                 {
-                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value);
+                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     txtMesh.fontSize = Mathf.RoundToInt(txtMesh.fontSize * scaleFactor);
                 }
             }
@@ -344,6 +356,8 @@ public class LocaleText_Balloon : MonoBehaviour
 
     public void SetLocaleFormattedString(string _localeString, System.Collections.Generic.List<TextFormation_Balloon> _textformation, string _txtID = "", float _textWrapWidth = 0)
     {
+        TxtID = _txtID;
+        textFormation = _textformation;
         TextMesh txtMesh = GetComponent<TextMesh>();
         txtMesh.text = string.Empty;
         string tmpString = _localeString;
@@ -362,13 +376,12 @@ public class LocaleText_Balloon : MonoBehaviour
 
         if (_txtID.Length > 0)
         {
-            TxtID = _txtID;
             XElement xStr = (from txt in LocaleManager_Balloon.instance.xDocLocale.Descendants("string") where txt.Attribute("name").Value == TxtID select txt).FirstOrDefault();
             if (xStr != null)
             {
                 if (xStr.Value != string.Empty)
                 {
-                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value);
+                    float scaleFactor = float.Parse(xStr.Attribute("ScaleFactor").Value, CultureInfo.InvariantCulture);
                     txtMesh.fontSize = Mathf.RoundToInt(txtMesh.fontSize * scaleFactor);
                 }
             }
@@ -383,6 +396,7 @@ public class LocaleText_Balloon : MonoBehaviour
     /// </summary>
     public void SetLocaleStringWithWrap(string _localeString)
     {
+        TxtID = string.Empty;
         TextMesh txtMesh = GetComponent<TextMesh>();
         txtMesh.text = string.Empty;
         txtMesh.text = _localeString;
@@ -395,6 +409,9 @@ public class LocaleText_Balloon : MonoBehaviour
 
     private void OnLocaleChanged(LocaleManager_Balloon.Locales obj)
     {
-        SetLocaleTextID(TxtID, TextWrapWidth);
+        if (TxtID != string.Empty)
+        {
+            SetLocaleFormattedTextID(TxtID, textFormation, TextWrapWidth);
+        }
     }
 }

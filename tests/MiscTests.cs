@@ -1,4 +1,7 @@
+using System;
+using System.Globalization;
 using System.IO;
+using System.Xml.Linq;
 using LannoLin.Controllers;
 using UnityEngine;
 using Xunit;
@@ -19,6 +22,39 @@ public class MiscTests
         Assert.Equal("Impossible \nde rejouer ", mesh.text);
         Assert.Equal(18, mesh.fontSize);
         Assert.Equal(4, PlayerPrefs.GetInt("LastSelectedLanguage"));
+    }
+
+    [Fact]
+    public void BalloonLabelKeepsWhatItWasSetWithAcrossSwitchesAndReadsDottedScales()
+    {
+        Engine.Reset();
+        LocaleManager_Balloon.isInitialized = false;
+        TextMesh coins = new GameObject("coins").AddComponent<TextMesh>();
+        coins.gameObject.AddComponent<LocaleText_Balloon>().SetLocaleFormattedTextID("txt_coins", "###", "50");
+        TextMesh hello = new GameObject("hello").AddComponent<TextMesh>();
+        hello.gameObject.AddComponent<LocaleText_Balloon>().SetLocaleString("Hello");
+        LocaleManager_Balloon.instance.ChangeLocale(LocaleManager_Balloon.Locales.FR);
+        Assert.Equal(("50 pièces", "Hello"), (coins.text, hello.text));
+        coins.gameObject.SetActive(false);
+        coins.gameObject.SetActive(true);
+        Assert.Equal("50 pièces", coins.text);
+
+        // A device whose decimal separator is a comma reads the table's "1.1" as 1.1.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            LocaleManager_Balloon.instance.xDocLocale = XDocument.Parse("<resources><string name=\"txt_big\" ScaleFactor=\"1.1\">Big</string></resources>");
+            TextMesh big = new GameObject("big").AddComponent<TextMesh>();
+            big.fontSize = 40;
+            big.gameObject.AddComponent<LocaleText_Balloon>().SetLocaleTextID("txt_big");
+            // FR scales 40 to 36, and 36 * 1.1 rounds to 40 (read as 11 it would be 396).
+            Assert.Equal(40, big.fontSize);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // Needs the audio folder of stubs/services.sh and UNITY_HOST_MAP.
