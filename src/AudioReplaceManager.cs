@@ -71,7 +71,8 @@ public class AudioReplaceManager : Singleton<AudioReplaceManager>
             }
             foreach (var item in dict_audioToReplace)
             {
-                yield return StartCoroutine(DownloadAudioFromDataPath(item.Value));
+                // Started by name, so StartReplacingAudio can stop a load still in flight.
+                yield return StartCoroutine("DownloadAudioFromDataPath", item.Value);
             }
         }
     }
@@ -85,6 +86,7 @@ public class AudioReplaceManager : Singleton<AudioReplaceManager>
         if (checkForOldDataRoutine != null)
         {
             StopCoroutine(checkForOldDataRoutine);
+            StopCoroutine("DownloadAudioFromDataPath");
             checkForOldDataRoutine = null;
         }
         StartCoroutine(StartProcess());
@@ -233,16 +235,28 @@ public class AudioReplaceManager : Singleton<AudioReplaceManager>
     /// <summary>
     /// Reads the server's directory listing and downloads only the wav links that appear as values
     /// in dict_audioToReplace. The request and read are synchronous, so the frame stalls until the
-    /// listing arrives.
+    /// listing arrives. A listing that cannot be read is reported and nothing is downloaded.
     /// </summary>
     public IEnumerator StartDownload(string url)
     {
         var request = (HttpWebRequest)WebRequest.Create(url);
-        var response = (HttpWebResponse)request.GetResponse();
-
-        var reader = new StreamReader(response.GetResponseStream());
-
-        var html = reader.ReadToEnd();
+        var html = string.Empty;
+        try
+        {
+            using (var response = (HttpWebResponse)request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+            {
+                html = reader.ReadToEnd();
+            }
+        }
+        catch (WebException e)
+        {
+            if (replaced_Text != null)
+            {
+                replaced_Text.text += "\n" + e.Message + " error " + url;
+            }
+            yield break;
+        }
 
         // Matches either single-quoted href values or any double-quoted string; the alternation is
         // not grouped, so the second branch applies on its own.
@@ -260,9 +274,8 @@ public class AudioReplaceManager : Singleton<AudioReplaceManager>
                     var fileToDownload = string.Empty;
                     if (match.ToString().Contains(".wav"))
                     {
-                        // Only double quotes are stripped, so a match from the single-quote branch
-                        // keeps its prefix text.
-                        fileToDownload = match.ToString().Replace("\"", string.Empty);
+                        // The href group holds the quoted text alone, from either branch.
+                        fileToDownload = match.Groups["href"].Value;
                     }
                     if (fileToDownload != string.Empty)
                     {

@@ -89,6 +89,30 @@ public class MiscTests
     }
 
     [Fact]
+    public void ReplaceSoundsWithTheAudioFolderUnreachableGivesTheButtonBack()
+    {
+        Engine.Reset();
+        InputController.canInput = true;
+        string map = Environment.GetEnvironmentVariable("UNITY_HOST_MAP");
+        try
+        {
+            // Nothing listens on port 1.
+            Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "audio-server.example=127.0.0.1:1");
+            ReplaceSounds panel = new GameObject("ReplaceSounds").AddComponent<ReplaceSounds>();
+            panel.StartReplace();
+            Engine.RunUntilIdle();
+            // The failed listing is reported and the button comes back.
+            Assert.StartsWith("Audio file not found ... \n", panel.replaceText.text);
+            Assert.EndsWith(" error http://audio-server.example/APKs/TestSounds_Unity/JigsawPuzzle/", panel.replaceText.text);
+            Assert.True(panel.replaceButton.interactable);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_HOST_MAP", map);
+        }
+    }
+
+    [Fact]
     public void LoadingScreensHideWhenTheirTimeIsUp()
     {
         Engine.Reset();
