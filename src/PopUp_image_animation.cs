@@ -32,8 +32,9 @@ public class PopUp_image_animation : MonoBehaviour
         }
         else
         {
-            // Without an Animator the component removes itself, since every other method uses
-            // animator.
+            // Without an Animator the component disables and removes itself, since every other
+            // method uses animator; disabled, its OnEnable and Start do not run before the Destroy.
+            enabled = false;
             Destroy(GetComponent<PopUp_image_animation>());
         }
     }
@@ -42,7 +43,7 @@ public class PopUp_image_animation : MonoBehaviour
     {
         if (!animateOnEnable)
         {
-            Invoke(nameof(EnterInitState), initDelay);
+            StartCoroutine(EnterAfterDelay());
         }
     }
 
@@ -53,7 +54,7 @@ public class PopUp_image_animation : MonoBehaviour
         animator.updateMode = AnimatorUpdateMode.UnscaledTime;
         if (animateOnEnable)
         {
-            Invoke(nameof(EnterInitState), initDelay);
+            StartCoroutine(EnterAfterDelay());
         }
     }
 
@@ -87,6 +88,12 @@ public class PopUp_image_animation : MonoBehaviour
     {
         yield return new WaitForSeconds(3);
         animator.SetTrigger("Exit");
+    }
+
+    IEnumerator EnterAfterDelay()
+    {
+        yield return new WaitForSecondsRealtime(initDelay);
+        EnterInitState();
     }
 
     void EnterInitState()

@@ -209,6 +209,16 @@ public class MiscTests
         Assert.True(animator.GetBool("Enter"));
         popup.StateExit();
         Assert.True(animator.GetBool("Exit"));
+
+        // Opened while the game is paused (time scale 0): it still enters after its delay.
+        Time.timeScale = 0f;
+        GameObject paused = new GameObject("PausedPopup");
+        Animator pausedAnimator = paused.AddComponent<Animator>();
+        paused.AddComponent<PopUp_image_animation>();
+        Engine.Run(12);
+        Assert.False(pausedAnimator.GetBool("Enter"));
+        Engine.Run(6);
+        Assert.True(pausedAnimator.GetBool("Enter"));
     }
 
     [Fact]
