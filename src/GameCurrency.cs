@@ -84,10 +84,11 @@ public class GameCurrency : MonoBehaviour
     {
         if (txtCurrency != null)
         {
-            // Zero is written at once; any other value waits for the delay, so a later zero can be
-            // overwritten by an earlier nonzero coroutine that finishes afterwards.
+            // Zero is written at once and stops any earlier nonzero write still waiting, so that
+            // write cannot overwrite it; any other value waits for the delay.
             if (currentBalance == 0)
             {
+                StopAllCoroutines();
                 txtCurrency.text =  currentBalance.ToString();
             }
             else

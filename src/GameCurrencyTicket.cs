@@ -84,6 +84,8 @@ public class GameCurrencyTicket : MonoBehaviour
         {
             if (currentBalance == 0)
             {
+                // Stops any earlier nonzero write still waiting, so it cannot overwrite the zero.
+                StopAllCoroutines();
                 txtCurrency.text = currentBalance.ToString();
             }
             else
