@@ -1,4 +1,7 @@
+using System;
+using System.Globalization;
 using System.IO;
+using System.Xml.Linq;
 using LannoLin.Controllers;
 using UnityEngine;
 using Xunit;
@@ -19,6 +22,39 @@ public class MiscTests
         Assert.Equal("Impossible \nde rejouer ", mesh.text);
         Assert.Equal(18, mesh.fontSize);
         Assert.Equal(4, PlayerPrefs.GetInt("LastSelectedLanguage"));
+    }
+
+    [Fact]
+    public void BalloonLabelKeepsWhatItWasSetWithAcrossSwitchesAndReadsDottedScales()
+    {
+        Engine.Reset();
+        LocaleManager_Balloon.isInitialized = false;
+        TextMesh coins = new GameObject("coins").AddComponent<TextMesh>();
+        coins.gameObject.AddComponent<LocaleText_Balloon>().SetLocaleFormattedTextID("txt_coins", "###", "50");
+        TextMesh hello = new GameObject("hello").AddComponent<TextMesh>();
+        hello.gameObject.AddComponent<LocaleText_Balloon>().SetLocaleString("Hello");
+        LocaleManager_Balloon.instance.ChangeLocale(LocaleManager_Balloon.Locales.FR);
+        Assert.Equal(("50 pièces", "Hello"), (coins.text, hello.text));
+        coins.gameObject.SetActive(false);
+        coins.gameObject.SetActive(true);
+        Assert.Equal("50 pièces", coins.text);
+
+        // A device whose decimal separator is a comma reads the table's "1.1" as 1.1.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            LocaleManager_Balloon.instance.xDocLocale = XDocument.Parse("<resources><string name=\"txt_big\" ScaleFactor=\"1.1\">Big</string></resources>");
+            TextMesh big = new GameObject("big").AddComponent<TextMesh>();
+            big.fontSize = 40;
+            big.gameObject.AddComponent<LocaleText_Balloon>().SetLocaleTextID("txt_big");
+            // FR scales 40 to 36, and 36 * 1.1 rounds to 40 (read as 11 it would be 396).
+            Assert.Equal(40, big.fontSize);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // Needs the audio folder of stubs/services.sh and UNITY_HOST_MAP.
@@ -50,6 +86,30 @@ public class MiscTests
         manager.StartCoroutine("CheckForOldData");
         Engine.RunUntilIdle();
         Assert.Equal("drag_test", manager.dict_downloadedFiles["puzzle_piece_Drag"].name);
+    }
+
+    [Fact]
+    public void ReplaceSoundsWithTheAudioFolderUnreachableGivesTheButtonBack()
+    {
+        Engine.Reset();
+        InputController.canInput = true;
+        string map = Environment.GetEnvironmentVariable("UNITY_HOST_MAP");
+        try
+        {
+            // Nothing listens on port 1.
+            Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "audio-server.example=127.0.0.1:1");
+            ReplaceSounds panel = new GameObject("ReplaceSounds").AddComponent<ReplaceSounds>();
+            panel.StartReplace();
+            Engine.RunUntilIdle();
+            // The failed listing is reported and the button comes back.
+            Assert.StartsWith("Audio file not found ... \n", panel.replaceText.text);
+            Assert.EndsWith(" error http://audio-server.example/APKs/TestSounds_Unity/JigsawPuzzle/", panel.replaceText.text);
+            Assert.True(panel.replaceButton.interactable);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_HOST_MAP", map);
+        }
     }
 
     [Fact]
@@ -149,6 +209,16 @@ public class MiscTests
         Assert.True(animator.GetBool("Enter"));
         popup.StateExit();
         Assert.True(animator.GetBool("Exit"));
+
+        // Opened while the game is paused (time scale 0): it still enters after its delay.
+        Time.timeScale = 0f;
+        GameObject paused = new GameObject("PausedPopup");
+        Animator pausedAnimator = paused.AddComponent<Animator>();
+        paused.AddComponent<PopUp_image_animation>();
+        Engine.Run(12);
+        Assert.False(pausedAnimator.GetBool("Enter"));
+        Engine.Run(6);
+        Assert.True(pausedAnimator.GetBool("Enter"));
     }
 
     [Fact]
