@@ -21,8 +21,8 @@ public class setBevelBorder : MonoBehaviour
 
     void OnEnable()
     {
-        // The border starts hidden on every enable and shows only once an orientation other than
-        // LandscapeLeft is handled.
+        // The border starts hidden on every enable and shows once an orientation is handled (in
+        // landscape only for more than 176 pieces).
         GetComponent<Image>().enabled = false;
         OrientationDetector.OnOrientationChanged += HandleOnOrientationChanged;
     }
@@ -34,9 +34,9 @@ public class setBevelBorder : MonoBehaviour
 
     public void HandleOnOrientationChanged(ScreenOrientation obj)
     {
-        // Only LandscapeLeft takes this branch, so LandscapeRight and both portrait orientations
-        // get the portrait sprites.
-        if (obj == ScreenOrientation.LandscapeLeft)
+        // Both landscape orientations take this branch; any other orientation gets the portrait
+        // sprites.
+        if (obj == ScreenOrientation.LandscapeLeft || obj == ScreenOrientation.LandscapeRight)
         {
 
             // In this branch, piece counts of 176 or fewer hide the border; a count above 176 that
@@ -47,6 +47,8 @@ public class setBevelBorder : MonoBehaviour
             }
             else
             {
+                GetComponent<Image>().enabled = true;
+
                 if (Singleton<DataManagerScript>.Instance.puzzleSelect == 280)
                 {
                     GetComponent<Image>().sprite = Border_L_280;

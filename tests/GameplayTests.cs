@@ -325,4 +325,17 @@ public class GameplayTests : IDisposable
         Engine.Run(1);
         Assert.True(border.enabled);
     }
+
+    [Fact]
+    public void BoardBorderShowsInLandscapeFor280Pieces()
+    {
+        GamePlay gamePlay = StartMatch();
+        Singleton<DataManagerScript>.Instance.puzzleSelect = 280;
+        Image border = gamePlay.GetComponentsInChildren<setBevelBorder>()[0].GetComponent<Image>();
+        Assert.False(border.enabled);
+        Screen.width = 1920;
+        Screen.height = 1080;
+        Engine.Run(1);
+        Assert.True(border.enabled);
+    }
 }
