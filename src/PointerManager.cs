@@ -341,9 +341,10 @@ public class PointerManager : Singleton<PointerManager>, IDragHandler, IPointerD
                 if (pickObjRectTrans.IsChildOf(GamePlay.Instance.piceHolder)) {
                     if (GamePlay.Instance.isRotateMode && !isFixed) {
                         if (!GamePlay.Instance.totalPiecesList[int.Parse(pickObjRectTrans.name)]._IsRotated) {
-                            float angle = pickObjRectTrans.localEulerAngles.z;
+                            float angle = Mathf.RoundToInt(pickObjRectTrans.localEulerAngles.z / 90) % 4 * 90;
                             // Each tap turns the piece another 90 degrees clockwise: 0, 270, 180,
-                            // 90, then back to 0. Any other angle is left unchanged.
+                            // 90, then back to 0. The angle is read to the nearest quarter turn, as
+                            // a tween can leave it slightly off (269.9999 is taken as 270).
                             if (angle == 0) {
                                 angle = 270;
                             }
