@@ -20,8 +20,8 @@ public class BackgroundButton : MonoBehaviour
     {
         // Paired with the removal in OnDisable so repeated enables leave one handler subscribed.
         GameplaySettingManager.OnBackgroundStatusChangedEvent += OnBackgroundStatusChanged;
-        // A new listener is added on every enable and never removed, so each click runs the toggle
-        // once per earlier enable.
+        // A new listener is added on every enable and removed in OnDisable, so each click runs the
+        // toggle once.
         btn.onClick.AddListener(() => {
             if (InputController.canInput)
             {
@@ -36,6 +36,7 @@ public class BackgroundButton : MonoBehaviour
     void OnDisable()
     {
         GameplaySettingManager.OnBackgroundStatusChangedEvent -= OnBackgroundStatusChanged;
+        btn.onClick.RemoveAllListeners();
     }
     void initStatus()
     {
@@ -79,7 +80,7 @@ public class BackgroundButton : MonoBehaviour
         else
         {
             // In landscape the panel is shown or hidden at once, and turning it off plays no slide
-            // and leaves the currency buttons where they are.
+            // and moves the currency buttons back.
             GamePlay.Instance.BackgroundPanal_L.SetActive(GameplaySettingManager.isBackgroundEnabled);
             if (GameplaySettingManager.isBackgroundEnabled)
             {
@@ -95,6 +96,10 @@ public class BackgroundButton : MonoBehaviour
                     GamePlay.Instance.BackgroundPanal_L.transform.Find("ScrollArea").GetComponent<Animator>().SetTrigger("BackgroundAnimL");
                     GamePlay.Instance.MoveCurrencyButtons("down");
                 }
+            }
+            else
+            {
+                GamePlay.Instance.MoveCurrencyButtons("up");
             }
         }
     }
