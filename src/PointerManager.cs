@@ -399,12 +399,16 @@ public class PointerManager : Singleton<PointerManager>, IDragHandler, IPointerD
                         }
                     }
                     else {
-                        // With no group, a tap only drops the pickup and removes the Draggable
-                        // added on begin drag.
+                        // With no group, a tap drops the pickup, removes the Draggable added on
+                        // begin drag and fades the piece display back.
                         if (tempObject == null) {	//If temp Object is closed
                             if (pickObjRectTrans.GetComponent<Draggable>() != null) {
                                 Destroy(pickObjRectTrans.GetComponent<Draggable>());
                                 GamePlay.Instance.scrlRect.enabled = true;
+                            }
+
+                            if (GamePlay.Instance.PieceDisplay.alpha != 0) {
+                                GamePlay.Instance.PieceDisplay.DOFade(1, 0.5f);
                             }
 
                             pickObjRectTrans = null;
@@ -497,7 +501,7 @@ public class PointerManager : Singleton<PointerManager>, IDragHandler, IPointerD
 
                 // A held group is placed where it stands, so it is not left loose in its container
                 // across the layout change.
-                GamePlay.Instance.FixWithPosition(pickObjRectTrans, pickObjRectTrans.anchoredPosition, true, tempObject);
+                GamePlay.Instance.FixWithPosition(pickObjRectTrans, tempObject.anchoredPosition, true, tempObject);
 
             }
             // If the piece is active in the middle place holder before showing settings panel
