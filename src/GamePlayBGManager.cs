@@ -77,7 +77,7 @@ public class GamePlayBGManager : MonoBehaviour
 					bgContent.transform.SetParent (backgroundTemplate.transform.parent, false);
 					bgContent.transform.localScale = Vector3.one;
 
-					if (Resources.Load ("Backgrounds/bg" + (i + 1)) != null) {
+					if (Resources.Load ("Backgrounds/bg" + backgroundDetails [i].backgroundId.TryParseInt (1)) != null) {
 						bgContent.GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Backgrounds/bg" + backgroundDetails [i].backgroundId.TryParseInt (1));
 					}
 
