@@ -399,16 +399,12 @@ public class PointerManager : Singleton<PointerManager>, IDragHandler, IPointerD
                         }
                     }
                     else {
-                        // With no group, a tap drops the pickup, removes the Draggable added on
-                        // begin drag and fades the piece display back.
+                        // With no group, a tap only drops the pickup and removes the Draggable
+                        // added on begin drag.
                         if (tempObject == null) {	//If temp Object is closed
                             if (pickObjRectTrans.GetComponent<Draggable>() != null) {
                                 Destroy(pickObjRectTrans.GetComponent<Draggable>());
                                 GamePlay.Instance.scrlRect.enabled = true;
-                            }
-
-                            if (GamePlay.Instance.PieceDisplay.alpha != 0) {
-                                GamePlay.Instance.PieceDisplay.DOFade(1, 0.5f);
                             }
 
                             pickObjRectTrans = null;
