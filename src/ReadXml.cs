@@ -1,6 +1,7 @@
 using LannoLin.Controllers;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Photon.Pun;
@@ -221,8 +222,8 @@ public class ReadXml : MonoBehaviour
                     // totalPiecesList below runs out of range.
                     GamePlay.Instance.totalRow = int.Parse(node.Attribute("NoOfRow").Value);
                     GamePlay.Instance.totalColumn = int.Parse(node.Attribute("NoOfColumn").Value);
-                    float bZoompointPortrait = float.Parse(node.Attribute("RatioVarPortrait").Value);
-                    float bZoompointLandscape = float.Parse(node.Attribute("RatioVarLandscape").Value);
+                    float bZoompointPortrait = float.Parse(node.Attribute("RatioVarPortrait").Value, CultureInfo.InvariantCulture);
+                    float bZoompointLandscape = float.Parse(node.Attribute("RatioVarLandscape").Value, CultureInfo.InvariantCulture);
                     // The ratio values are truncated to whole columns and rows, so 2.9 becomes 2.
                     GamePlay.Instance.fixColumnShowPortrait = (int)bZoompointPortrait;
                     GamePlay.Instance.fixRowShowLandscape = (int)bZoompointLandscape;
@@ -230,13 +231,13 @@ public class ReadXml : MonoBehaviour
                     attributeValue = node.Attribute("ColumnInsidePortrait").Value;
                     foreach (string str in attributeValue.Split(new char[] { ',' }))
                     {
-                        GamePlay.Instance.columnRefShiftPartsPortrait.Add(float.Parse(str));
+                        GamePlay.Instance.columnRefShiftPartsPortrait.Add(float.Parse(str, CultureInfo.InvariantCulture));
                     }
                     attributeValue = string.Empty;
                     attributeValue = node.Attribute("RowInsidePortrait").Value;
                     foreach (string str in attributeValue.Split(new char[] { ',' }))
                     {
-                        GamePlay.Instance.rowRefShiftPartsPortrait.Add(float.Parse(str));
+                        GamePlay.Instance.rowRefShiftPartsPortrait.Add(float.Parse(str, CultureInfo.InvariantCulture));
                     }
                     // Portrait scale fits 1500 x 1080 layout units to the canvas. With
                     // canvasWidthHeight 1000, 10 columns and column entry [1] of 5, the ratio is
@@ -277,13 +278,13 @@ public class ReadXml : MonoBehaviour
                     attributeValue = node.Attribute("ColumnInsideLandscape").Value;
                     foreach (string str in attributeValue.Split(new char[] { ',' }))
                     {
-                        GamePlay.Instance.columnRefShiftPartsLandscape.Add(float.Parse(str));
+                        GamePlay.Instance.columnRefShiftPartsLandscape.Add(float.Parse(str, CultureInfo.InvariantCulture));
                     }
                     attributeValue = string.Empty;
                     attributeValue = node.Attribute("RowInsideLandscape").Value;
                     foreach (string str in attributeValue.Split(new char[] { ',' }))
                     {
-                        GamePlay.Instance.rowRefShiftPartsLandscape.Add(float.Parse(str));
+                        GamePlay.Instance.rowRefShiftPartsLandscape.Add(float.Parse(str, CultureInfo.InvariantCulture));
                     }
 
                     // Landscape mirrors the portrait case with rows and columns swapped and the
@@ -379,13 +380,13 @@ public class ReadXml : MonoBehaviour
                     attributeValue = node.Attribute("RangeX").Value;
                     foreach (string str in attributeValue.Split(new char[] { ',' }))
                     {
-                        GamePlay.Instance.colToDist.Add(float.Parse(str));
+                        GamePlay.Instance.colToDist.Add(float.Parse(str, CultureInfo.InvariantCulture));
                     }
                     attributeValue = string.Empty;
                     attributeValue = node.Attribute("RangeY").Value;
                     foreach (string str in attributeValue.Split(new char[] { ',' }))
                     {
-                        GamePlay.Instance.rowToDist.Add(float.Parse(str));
+                        GamePlay.Instance.rowToDist.Add(float.Parse(str, CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -415,10 +416,10 @@ public class ReadXml : MonoBehaviour
             {
                 if (node.HasAttributes)
                 {
-                    var posX = float.Parse(node.Attribute("PosX").Value);
-                    var posY = float.Parse(node.Attribute("PosY").Value);
-                    var diffPosX = float.Parse(node.Attribute("DiffPosX").Value);
-                    var diffPosY = float.Parse(node.Attribute("DiffPosY").Value);
+                    var posX = float.Parse(node.Attribute("PosX").Value, CultureInfo.InvariantCulture);
+                    var posY = float.Parse(node.Attribute("PosY").Value, CultureInfo.InvariantCulture);
+                    var diffPosX = float.Parse(node.Attribute("DiffPosX").Value, CultureInfo.InvariantCulture);
+                    var diffPosY = float.Parse(node.Attribute("DiffPosY").Value, CultureInfo.InvariantCulture);
                     // count is the PiceName node order in the file, read row by row. Nodes without
                     // attributes still advance count, so they still use up a slot.
                     int tempColId = count % GamePlay.Instance.totalColumn;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using LannoLin.Controllers;
@@ -99,6 +100,19 @@ public class GameplayTests : IDisposable
         Assert.Equal(pice._DummyPosition, (Vector2)pice._TransformPiece.localPosition);
         Assert.Equal(34, gamePlay.scrollContainer.childCount);
         Assert.Null(Singleton<PointerManager>.Instance.pickObjRectTrans);
+
+        // A device whose decimal separator is a comma reads the layout's dotted positions alike.
+        Vector2 home = pice._DummyPosition;
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Equal(home, StartMatch().totalPiecesList[9]._DummyPosition);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
