@@ -68,6 +68,11 @@ public class MiscTests
         Assert.True(ui.loadingHintScreen.activeSelf);
         Engine.RunSeconds(1f);
         Assert.False(ui.loadingHintScreen.activeSelf);
+        // The timed call alone shows it too.
+        ui.ShowLoadingScreen(1f);
+        Assert.True(ui.loadingScreen.activeSelf);
+        Engine.RunSeconds(0.8f);
+        Assert.False(ui.loadingScreen.activeSelf);
     }
 
     [Fact]

@@ -99,6 +99,7 @@ namespace LannoLin.Controllers
         }
         public void ShowLoadingScreen(float loadTime, bool FadeinLoading = false)
         {
+            loadingScreen.SetActive(true);
             if (loadTime > 0)
             {
                 // Cancelling first lets a new call replace the pending hide instead of adding
