@@ -421,7 +421,7 @@ public partial class InAppDataManager : MonoBehaviour {
                 break;
 
             case "JPY":
-                countryCodeRegion = "JA";
+                countryCodeRegion = "JP";
                 break;
 
             case "KRW":
@@ -433,7 +433,7 @@ public partial class InAppDataManager : MonoBehaviour {
                 break;
 
             case "NOK":
-                countryCodeRegion = "SJ";
+                countryCodeRegion = "NO";
                 break;
 
             case "PLN":
@@ -468,7 +468,7 @@ public partial class InAppDataManager : MonoBehaviour {
                 countryCodeRegion = "IN";
                 break;
             case "BRL":
-                countryCodeRegion = "BV";
+                countryCodeRegion = "BR";
                 break;
         }
 

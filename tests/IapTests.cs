@@ -158,10 +158,10 @@ public class IapTests
         {
             InAppDataManager iap = Shop(IpAddressManager.GameUser.Live);
             Engine.RunUntilIdle();
-            Assert.Equal(new[] { "JA" }, received);
-            Assert.Equal("JA", Singleton<DataManagerScript>.Instance.CountryCode);
+            Assert.Equal(new[] { "JP" }, received);
+            Assert.Equal("JP", Singleton<DataManagerScript>.Instance.CountryCode);
             Assert.Equal("JA", iap.getLanguageFromCurrancyCode());
-            Assert.Equal("JA", Cloud.Get("jigsaw_userprofile", ("UniqueId", Cloud.S(DataBaseManager.Instance.UniqueId)))["CountryCode"].S);
+            Assert.Equal("JP", Cloud.Get("jigsaw_userprofile", ("UniqueId", Cloud.S(DataBaseManager.Instance.UniqueId)))["CountryCode"].S);
             Assert.Equal("EL", iap.GetcountryFromAlphaCode("GR"));
             Assert.Equal("MS", iap.GetcountryFromAlphaCode("SG"));
         }
