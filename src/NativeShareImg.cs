@@ -20,6 +20,7 @@ public class NativeShareImg : MonoBehaviour
         Debug.LogError(gameObject.name);
         if (!isProcessing)
         {
+            isProcessing = true;
             // Invoke looks the method up by name, so renaming ShareScreenshot breaks this call.
             Invoke("ShareScreenshot", 0.5f);
         }
@@ -30,6 +31,7 @@ public class NativeShareImg : MonoBehaviour
         // The file name comes from the "CapturedImg_Name" preference, with ".jpg" appended, so it
         // must match how the capture was saved.
         string path = Application.persistentDataPath + "/" + PlayerPrefs.GetString("CapturedImg_Name") + ".jpg";
-        SunShineNativeShare.ShareSingleFile(path, SunShineNativeShare.TYPE_IMAGE, "Share Message", "Share By sunshine");
+        SunShineNativeShare.ShareSingleFile(path, SunShineNativeShare.TYPE_IMAGE, ShareMessage, "Share By sunshine");
+        isProcessing = false;
 	}
 }
