@@ -25,6 +25,6 @@ public class NetworkStatics : MonoBehaviourPunCallbacks
         txtLiveRooms.text = PhotonNetwork.CountOfRooms.ToString();
         txtWaitingUsers.text = PhotonNetwork.CountOfPlayersOnMaster.ToString();
         txtPlayingUsers.text = PhotonNetwork.CountOfPlayersInRooms.ToString();
-        txtUserRegion.text = "Server: " + PhotonNetwork.NetworkingClient.CloudRegion.ToString();
+        txtUserRegion.text = "Server: " + PhotonNetwork.NetworkingClient.CloudRegion;
     }
 }

@@ -34,7 +34,7 @@ namespace LannoLin.Controllers
 
                 return GetScreen();
             }
-            set { _isPhone = value; }
+            set { _isPhone = value; isScreenDetected = true; }
         }
         
         //Screen Variables End
