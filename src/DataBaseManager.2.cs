@@ -804,10 +804,19 @@ public partial class DataBaseManager : MonoBehaviour
         }
 
         // The current in-use flag is cleared before the new one is set. This ordering keeps the
-        // flag set when the new id is the same avatar that was already in use.
-        UserProfile.Instance._avatarDetails.Find(a => a.isAvatarInUse == true).isAvatarInUse = false;
+        // flag set when the new id is the same avatar that was already in use. An id that matches
+        // no avatar leaves none in use.
+        AvatarDetails avatarInUse = UserProfile.Instance._avatarDetails.Find(a => a.isAvatarInUse == true);
+        if (avatarInUse != null)
+        {
+            avatarInUse.isAvatarInUse = false;
+        }
 
-        UserProfile.Instance._avatarDetails.Find(a => a.avatarId == avtarId.ToString()).isAvatarInUse = true;
+        AvatarDetails avatar = UserProfile.Instance._avatarDetails.Find(a => a.avatarId == avtarId.ToString());
+        if (avatar != null)
+        {
+            avatar.isAvatarInUse = true;
+        }
     }
 
 

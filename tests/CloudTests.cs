@@ -48,6 +48,13 @@ public class CloudTests : IDisposable
         Assert.Equal("750", Item(ahead)["CoinBalance"].N);
         Assert.Equal("0", Item(ahead)["CoinsToAdd"].N);
 
+        // A cloud avatar id that no avatar of the device has: the load still ends, the credited coins go up once.
+        string unknownAvatar = Profile(5, ("AvtarId", N(9)), ("CoinsToAdd", N(50)));
+        StartGame(unknownAvatar);
+        Assert.Equal(9, UserProfile.Instance.userData.AvtarId);
+        Assert.Equal("750", Item(unknownAvatar)["CoinBalance"].N);
+        Assert.Equal("0", Item(unknownAvatar)["CoinsToAdd"].N);
+
         // Same rank, more XP on the device: the local profile goes up.
         string behind = Profile(1, ("currentLevelAchievedExPoints", N(3)), ("CoinsToAdd", N(50)));
         StartGame(behind, local: local => { local.UserRank = 1; local.currentLevelAchievedExPoints = 9; local.CoinBalance = 40; });
