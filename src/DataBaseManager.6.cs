@@ -108,10 +108,10 @@ public partial class DataBaseManager : MonoBehaviour
 					// A tournament starts only when exactly one active event was found; with zero
 					// or several events, none starts.
 					if (lstLevelTournamentEvents.Count == 1) {
-						// Contains is a substring test on the exclude list. With app version
-						// "1.2", an exclude list holding "1.2.3" also excludes it.
+						// The exclude list is split at its commas and each entry compared whole,
+						// so an exclude list holding "1.2.3" does not exclude app version "1.2".
 						if (levelTournamentExcludeVersion == string.Empty 
-							|| !levelTournamentExcludeVersion.Contains (UserProfile.Instance.AppVersion)) {
+							|| !Array.Exists (levelTournamentExcludeVersion.Split (','), (v) => v.Trim () == UserProfile.Instance.AppVersion)) {
 							Singleton<LevelTournamentManager>.Instance.StartLevelTournament (lstLevelTournamentEvents [0]);
 						}
 					}
@@ -625,14 +625,13 @@ public partial class DataBaseManager : MonoBehaviour
 	private void CheckForGameUpdate (string retrievedVersion)
 	{
 		if (retrievedVersion != null) {
-			int availableVersionInt = 0;
-			// Versions are compared by removing the dots and reading the digits as one int: "1.10"
-			// gives 110 and "1.9" gives 19. A value that does not parse gives 0, which never
-			// triggers an update.
-			int.TryParse (retrievedVersion.Replace (".", string.Empty), out availableVersionInt);
-			int currentVersion = 0;
-			int.TryParse (UserProfile.Instance.AppVersion.Replace (".", string.Empty), out currentVersion);
-			if (currentVersion < availableVersionInt) {
+			// Versions are compared part by part as numbers: "1.10" is newer than "1.9", and "2.0"
+			// newer than "1.10". A remote value that does not parse never triggers an update; an
+			// installed version that does not parse counts as older than any.
+			Version availableVersion;
+			Version currentVersion;
+			if (Version.TryParse (retrievedVersion, out availableVersion)
+				&& (!Version.TryParse (UserProfile.Instance.AppVersion, out currentVersion) || currentVersion < availableVersion)) {
 				PlayerPrefs.SetString ("AvailableAppVersion", retrievedVersion);
 				PlayerPrefs.SetInt ("UpdateAvailable", 1);
 				UserProfile.Instance.doShowUpdateScreen = true;

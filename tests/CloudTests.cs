@@ -139,9 +139,15 @@ public class CloudTests : IDisposable
     [Fact]
     public void GetAllConstantsValuesFlagsAnAvailableUpdate()
     {
-        Put("Jigsaw_Constants", new Dictionary<string, AttributeValue> { { "ConstantName", S("Google_Update_Version") }, { "ConstantValue", S("999.9") } });
+        // Versions compare part by part: installed 2.0 is newer than 1.10, so no update is offered.
+        Put("Jigsaw_Constants", new Dictionary<string, AttributeValue> { { "ConstantName", S("Google_Update_Version") }, { "ConstantValue", S("1.10") } });
         try
         {
+            StartGame(local: local => UserProfile.Instance.AppVersion = "2.0");
+            Assert.Equal(0, PlayerPrefs.GetInt("UpdateAvailable"));
+            Assert.False(UserProfile.Instance.doShowUpdateScreen);
+
+            Put("Jigsaw_Constants", new Dictionary<string, AttributeValue> { { "ConstantName", S("Google_Update_Version") }, { "ConstantValue", S("999.9") } });
             StartGame();
             Assert.Equal(1, PlayerPrefs.GetInt("UpdateAvailable"));
             Assert.Equal("999.9", PlayerPrefs.GetString("AvailableAppVersion"));
