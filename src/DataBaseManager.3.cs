@@ -45,7 +45,7 @@ public partial class DataBaseManager : MonoBehaviour
                 {
                     Application.RequestAdvertisingIdentifierAsync((string advertisingId, bool trackingEnabled, string error) =>
                     {
-                        if (error != null)
+                        if (string.IsNullOrEmpty(error))
                         {
                             getLocalTestDeviceStatus(advertisingId);
                         }
