@@ -716,7 +716,7 @@ public partial class DataBaseManager : MonoBehaviour
 				{
 					CheckIfUserProfileExistHelper(request, result.Response.LastEvaluatedKey, MeId, previousFacebookId);
 				}
-				else if (result.Response.Items.Count == 0)
+				else if (lstProfileData.Count == 0)
 				{
 					if (previousFacebookId == Singleton<FacebookManager>.Instance.defaultId)
 					{
@@ -785,6 +785,17 @@ public partial class DataBaseManager : MonoBehaviour
 					}
 					PlayerPrefs.SetInt("IsFirstTimeLoggedIn", 1);
 					Singleton<FacebookManager>.Instance.GetOtherDataAfterVarification();
+				}
+			}
+			else
+			{
+				// As when the profile load fails: no local data is changed, subscribers are notified,
+				// the message is kept and the popup shown on the episode screen.
+				OnGetUserDataException?.Invoke();
+				exceptionFromDateDiff = result.Exception.Message;
+				if (EpisodeScreen.instance != null)
+				{
+					EpisodeScreen.instance.SpawnDateTimePopup();
 				}
 			}
 		});
