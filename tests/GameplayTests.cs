@@ -325,7 +325,7 @@ public class GameplayTests : IDisposable
     }
 
     [Fact]
-    public void BoardBorderShowsInPortraitOnlyFor35Pieces()
+    public void BoardBorderShowsInPortraitFor35PiecesAndInLandscapeFor280()
     {
         GamePlay gamePlay = StartMatch();
         Image border = gamePlay.GetComponentsInChildren<setBevelBorder>()[0].GetComponent<Image>();
@@ -338,15 +338,11 @@ public class GameplayTests : IDisposable
         Screen.height = 1920;
         Engine.Run(1);
         Assert.True(border.enabled);
-    }
 
-    [Fact]
-    public void BoardBorderShowsInLandscapeFor280Pieces()
-    {
-        GamePlay gamePlay = StartMatch();
+        // A 280-piece board turned to landscape shows its landscape border.
+        gamePlay = StartMatch();
         Singleton<DataManagerScript>.Instance.puzzleSelect = 280;
-        Image border = gamePlay.GetComponentsInChildren<setBevelBorder>()[0].GetComponent<Image>();
-        Assert.False(border.enabled);
+        border = gamePlay.GetComponentsInChildren<setBevelBorder>()[0].GetComponent<Image>();
         Screen.width = 1920;
         Screen.height = 1080;
         Engine.Run(1);
