@@ -480,17 +480,17 @@ public partial class DataBaseManager : MonoBehaviour
                     int count = Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonList.Count();
                     List<int> listScore = Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonList.Select(f => f.Score).Distinct().ToList();
                     int CurrentRank = 1;
-                    int ojm = 0;
+                    int scoreIndex = 0;
                     int UserRank = 0;
                     for (int i = 0; i < count; i++)
                     {
-                        if (ojm < listScore.Count && listScore[ojm] == Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonList[i].Score)
+                        if (scoreIndex < listScore.Count && listScore[scoreIndex] == Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonList[i].Score)
                         {
                             CurrentRank = CurrentRank;
                         }
                         else
                         {
-                            ojm = ojm + 1;
+                            scoreIndex = scoreIndex + 1;
                             CurrentRank = i + 1;
                         }
                         if (Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonList[i].Unique_id == Instance.UniqueId)
@@ -574,17 +574,17 @@ public partial class DataBaseManager : MonoBehaviour
                     int count = Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonListLeague.Count();
                     List<int> listScore = Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonListLeague.Select(f => f.Score).Distinct().ToList();
                     int CurrentRank = 1;
-                    int ojm = 0;
+                    int scoreIndex = 0;
                     int UserRank = 0;
                     for (int i = 0; i < count; i++)
                     {
-                        if (ojm < listScore.Count && listScore[ojm] == Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonListLeague[i].Score)
+                        if (scoreIndex < listScore.Count && listScore[scoreIndex] == Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonListLeague[i].Score)
                         {
                             CurrentRank = CurrentRank;
                         }
                         else
                         {
-                            ojm = ojm + 1;
+                            scoreIndex = scoreIndex + 1;
                             CurrentRank = i + 1;
                         }
                         if (Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_CommonListLeague[i].Unique_id == Instance.UniqueId)
