@@ -633,8 +633,8 @@ public partial class DataBaseManager : MonoBehaviour
         weeklyTournamentSlotWorld.FbId = UserProfile.Instance.userData.FacebookId;
         weeklyTournamentSlotWorld.AvtarId = UserProfile.Instance.userData.AvtarId;
         //Adding personal data in list
-        int inx = Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_UserInfoList.FindIndex(f => f.Unique_id == weeklyTournamentSlotWorld.Unique_id);
-        if (inx == -1)
+        int worldIndex = Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_UserInfoList.FindIndex(f => f.Unique_id == weeklyTournamentSlotWorld.Unique_id);
+        if (worldIndex == -1)
         {
             Singleton<WeeklyTournamentController>.Instance.WeeklyTournament_UserInfoList.Add(weeklyTournamentSlotWorld);
         }
