@@ -382,9 +382,9 @@ public partial class DataBaseManager : MonoBehaviour
             {
                 foreach (Dictionary<string, AttributeValue> item in result.Response.Items)
                 {
-                    foreach (var item2 in item)
+                    foreach (var attribute in item)
                     {
-                        if (item2.Key == "PushNotificationId")
+                        if (attribute.Key == "PushNotificationId")
                         {
                         }
                     }
