@@ -284,7 +284,7 @@ public partial class DataBaseManager : MonoBehaviour
 
     /// <summary>
     /// Loads the stored profile, fetching the Cognito id first when none is passed. Online, only a
-    /// game user type other than 0 goes on to load; offline, the local user check decides.
+    /// game user type other than Local goes on to load; offline, the local user check decides.
     /// </summary>
     public void GetUserDetails(string userUniqueId = null)
     {
@@ -292,8 +292,8 @@ public partial class DataBaseManager : MonoBehaviour
         {
             if (IsInternetAvailable())
             {
-                // A user type of 0 skips the load entirely.
-                if ((int)Singleton<IpAddressManager>.Instance.gameUserType != 0)
+                // A Local user type skips the load entirely.
+                if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Local)
                 {
                     if (!string.IsNullOrEmpty(userUniqueId))
                     {
