@@ -334,9 +334,8 @@ public partial class DataBaseManager : MonoBehaviour
     /// </summary>
     public int GetOfflinePlayedMatchData()
     {
-        int matchPlayed = 0;
         // Plain int addition, so a sum past int.MaxValue wraps around without any error.
-        matchPlayed = UserProfile.Instance.userData._15PieceNormalWin + UserProfile.Instance.userData._15PieceRotateWin +
+        return UserProfile.Instance.userData._15PieceNormalWin + UserProfile.Instance.userData._15PieceRotateWin +
                       UserProfile.Instance.userData._24PieceNormalWin + UserProfile.Instance.userData._24PieceRotateWin +
                       UserProfile.Instance.userData._35PieceNormalWin + UserProfile.Instance.userData._35PieceRotateWin +
                       UserProfile.Instance.userData._70PieceNormalWin + UserProfile.Instance.userData._70PieceRotateWin +
@@ -346,7 +345,6 @@ public partial class DataBaseManager : MonoBehaviour
                       UserProfile.Instance.userData._630PieceNormalWin + UserProfile.Instance.userData._630PieceRotateWin +
                       UserProfile.Instance.userData._840PieceNormalWin + UserProfile.Instance.userData._840PieceRotateWin
                       ;
-        return matchPlayed;
     }
 
     /// <summary>
