@@ -23,13 +23,11 @@ public partial class DataBaseManager : MonoBehaviour
         Context.LoadAsync<UserProfileData>(uniqueid, (AmazonDynamoDBResult<UserProfileData> result) => {
             if (result.Exception == null)
             {
-                UserProfileData UserDetais = result.Result;
+                UserProfileData UserProfileData = result.Result;
                 // A successful load with a null result means no record exists for this id, which
                 // is handled by the insert branch below.
-                if (UserDetais != null)
+                if (UserProfileData != null)
                 {
-
-                    var UserProfileData = UserDetais as UserProfileData;
 
                     // Records that a database row exists for this player, because a row was just
                     // found.
