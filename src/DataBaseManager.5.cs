@@ -27,7 +27,7 @@ public partial class DataBaseManager : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("IsDataInserted", 0) == 1)
 		{
-			if (Singleton<IpAddressManager>.Instance.gameUserType != 0)
+			if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Local)
 			{
 				UpdateItemRequest request = new UpdateItemRequest
 				{
@@ -109,7 +109,7 @@ public partial class DataBaseManager : MonoBehaviour
 			{
 				StartCoroutine(Singleton<IpAddressManager>.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser obj)
 				{
-					if (obj != 0)
+					if (obj != IpAddressManager.GameUser.Local)
 					{
 						UpdateSpentTicketsData();
 					}
@@ -122,7 +122,7 @@ public partial class DataBaseManager : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("IsDataInserted", 0) == 1)
 		{
-			if (Singleton<IpAddressManager>.Instance.gameUserType != 0)
+			if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Local)
 			{
 				UpdateItemRequest request = new UpdateItemRequest
 				{
@@ -171,7 +171,7 @@ public partial class DataBaseManager : MonoBehaviour
 			{
 				StartCoroutine(Singleton<IpAddressManager>.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser obj)
 				{
-					if (obj != 0)
+					if (obj != IpAddressManager.GameUser.Local)
 					{
 						UpdateNickNameData();
 					}
@@ -184,7 +184,7 @@ public partial class DataBaseManager : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("IsDataInserted", 0) == 1)
 		{
-			if (Singleton<IpAddressManager>.Instance.gameUserType != 0)
+			if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Local)
 			{
 				UpdateItemRequest request = new UpdateItemRequest
 				{
@@ -233,7 +233,7 @@ public partial class DataBaseManager : MonoBehaviour
 			{
 				StartCoroutine(Singleton<IpAddressManager>.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser obj)
 				{
-					if (obj != 0)
+					if (obj != IpAddressManager.GameUser.Local)
 					{
 						UpdateVersionUpdateDateTimeData();
 					}
@@ -246,7 +246,7 @@ public partial class DataBaseManager : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("IsDataInserted", 0) == 1)
 		{
-			if (Singleton<IpAddressManager>.Instance.gameUserType != 0)
+			if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Local)
 			{
 				UpdateItemRequest request = new UpdateItemRequest
 				{
@@ -295,7 +295,7 @@ public partial class DataBaseManager : MonoBehaviour
 			{
 				StartCoroutine(Singleton<IpAddressManager>.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser obj)
 				{
-					if (obj != 0)
+					if (obj != IpAddressManager.GameUser.Local)
 					{
 						UpdateCompletedAchievementData();
 					}
@@ -308,7 +308,7 @@ public partial class DataBaseManager : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("IsDataInserted", 0) == 1)
 		{
-			if (Singleton<IpAddressManager>.Instance.gameUserType != 0)
+			if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Local)
 			{
 				UpdateItemRequest request = new UpdateItemRequest
 				{
@@ -357,7 +357,7 @@ public partial class DataBaseManager : MonoBehaviour
 			{
 				StartCoroutine(Singleton<IpAddressManager>.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser obj)
 				{
-					if (obj != 0)
+					if (obj != IpAddressManager.GameUser.Local)
 					{
 						UpdateAvtarData();
 					}
@@ -370,7 +370,7 @@ public partial class DataBaseManager : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("IsDataInserted", 0) == 1)
 		{
-			if (Singleton<IpAddressManager>.Instance.gameUserType != 0)
+			if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Local)
 			{
 				UpdateItemRequest request = new UpdateItemRequest
 				{
@@ -518,7 +518,7 @@ public partial class DataBaseManager : MonoBehaviour
 			{
 				StartCoroutine(Singleton<IpAddressManager>.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser obj)
 				{
-					if (obj != 0)
+					if (obj != IpAddressManager.GameUser.Local)
 					{
 						UpdatePlayerPlayData();
 					}
@@ -531,14 +531,14 @@ public partial class DataBaseManager : MonoBehaviour
 	{
 		if (Constants.AWSSync && IsInternetAvailable())
 		{
-			if (Singleton<IpAddressManager>.Instance.gameUserType != 0)
+			if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Local)
 			{
 				GetFriendDetailsHelper(new QueryRequest(), null, facebookId);
 				return;
 			}
 			StartCoroutine(Singleton<IpAddressManager>.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser obj)
 			{
-				if (obj != 0)
+				if (obj != IpAddressManager.GameUser.Local)
 				{
 					GetFriendDetails(facebookId);
 				}
@@ -648,14 +648,14 @@ public partial class DataBaseManager : MonoBehaviour
 		lstProfileData.Clear();
 		if (Constants.AWSSync && IsInternetAvailable())
 		{
-			if (Singleton<IpAddressManager>.Instance.gameUserType != 0)
+			if (Singleton<IpAddressManager>.Instance.gameUserType != IpAddressManager.GameUser.Local)
 			{
 				CheckIfUserProfileExistHelper(new QueryRequest(), null, MeId, previousFacebookId);
 				return;
 			}
 			StartCoroutine(Singleton<IpAddressManager>.Instance.CheckForLocalUser(delegate (IpAddressManager.GameUser obj)
 			{
-				if (obj != 0)
+				if (obj != IpAddressManager.GameUser.Local)
 				{
 					CheckIfUserProfileExist(MeId, previousFacebookId);
 				}
