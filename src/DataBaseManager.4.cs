@@ -195,11 +195,9 @@ public partial class DataBaseManager : MonoBehaviour
       item.RubyReward + ";" +
       item.DiamondReward;
         PlayerPrefs.SetString("WeeklyCompetitionReaward", rewardStr);
-        WeeklyTournament item1 = new WeeklyTournament();
-        item1 = item;
-        if (!string.IsNullOrEmpty(item1.RewardWorld) && !string.IsNullOrEmpty(item1.DiamondReward))
+        if (!string.IsNullOrEmpty(item.RewardWorld) && !string.IsNullOrEmpty(item.DiamondReward))
         {
-            CheckForWeeklyTournamentSlotEntry(new QueryRequest(), null, item1, true);
+            CheckForWeeklyTournamentSlotEntry(new QueryRequest(), null, item, true);
         }
     }
     public void FillWeeklyTournamentWolrdList(Dictionary<string, AttributeValue> attributeList)

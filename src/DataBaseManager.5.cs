@@ -584,10 +584,8 @@ public partial class DataBaseManager : MonoBehaviour
 		UserProfileData userProfileData = new UserProfileData();
 		foreach (KeyValuePair<string, AttributeValue> attribute in attributeList)
 		{
-			string key = attribute.Key;
 			AttributeValue value = attribute.Value;
-			string text = key;
-			switch (text)
+			switch (attribute.Key)
 			{
 			case "UniqueId":
 				userProfileData.UniqueId = value.S;

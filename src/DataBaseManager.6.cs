@@ -566,9 +566,8 @@ public partial class DataBaseManager : MonoBehaviour
 	{
 		PuzzleClashConstantsData tempData = new PuzzleClashConstantsData ();
 		foreach (KeyValuePair<string, AttributeValue> pair in attributeList) {
-			string key = pair.Key;
 			AttributeValue value = pair.Value;
-			switch (key) {
+			switch (pair.Key) {
 			case "ConstantName":
 				tempData.ConstantName = value.S;
 				break;
