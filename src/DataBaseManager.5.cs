@@ -682,27 +682,27 @@ public partial class DataBaseManager : MonoBehaviour
 				foreach (Dictionary<string, AttributeValue> item in result.Response.Items)
 				{
 					UserProfileData userProfileData = new UserProfileData();
-					foreach (KeyValuePair<string, AttributeValue> item2 in item)
+					foreach (KeyValuePair<string, AttributeValue> attribute in item)
 					{
-						if (item2.Key == "UniqueId")
+						if (attribute.Key == "UniqueId")
 						{
-							userProfileData.UniqueId = item2.Value.S;
+							userProfileData.UniqueId = attribute.Value.S;
 						}
-						else if (item2.Key == "UserRank")
+						else if (attribute.Key == "UserRank")
 						{
-							userProfileData.UserRank = ExtentionMenthods.TryParseInt(item2.Value.N, 0);
+							userProfileData.UserRank = ExtentionMenthods.TryParseInt(attribute.Value.N, 0);
 						}
-						else if (item2.Key == "CoinBalance")
+						else if (attribute.Key == "CoinBalance")
 						{
-							userProfileData.CoinBalance = ExtentionMenthods.TryParseInt(item2.Value.N, 0);
+							userProfileData.CoinBalance = ExtentionMenthods.TryParseInt(attribute.Value.N, 0);
 						}
-						else if (item2.Key == "TicketBalance")
+						else if (attribute.Key == "TicketBalance")
 						{
-							userProfileData.TicketBalance = ExtentionMenthods.TryParseInt(item2.Value.N, 0);
+							userProfileData.TicketBalance = ExtentionMenthods.TryParseInt(attribute.Value.N, 0);
 						}
-						else if (item2.Key == "WinningCoins")
+						else if (attribute.Key == "WinningCoins")
 						{
-							userProfileData.WinningCoins = ExtentionMenthods.TryParseInt(item2.Value.N, 0);
+							userProfileData.WinningCoins = ExtentionMenthods.TryParseInt(attribute.Value.N, 0);
 						}
 					}
 					lstProfileData.Add(userProfileData);
