@@ -634,10 +634,10 @@ public partial class DataBaseManager : MonoBehaviour
 				break;
 			}
 		}
-		int num = Singleton<FacebookManager>.Instance.lstPlayingFriendsData.FindIndex((PlayingFriendsData f) => f.Id == userProfileData.FacebookId);
-		if (num > -1)
+		int friendIndex = Singleton<FacebookManager>.Instance.lstPlayingFriendsData.FindIndex((PlayingFriendsData f) => f.Id == userProfileData.FacebookId);
+		if (friendIndex > -1)
 		{
-			Singleton<FacebookManager>.Instance.lstPlayingFriendsData[num].ProfileData = userProfileData;
+			Singleton<FacebookManager>.Instance.lstPlayingFriendsData[friendIndex].ProfileData = userProfileData;
 		}
 	}
 
