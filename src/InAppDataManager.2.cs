@@ -41,7 +41,7 @@ public partial class InAppDataManager : MonoBehaviour {
 
     bool flagCurrancy = true;
 
-    string DetectedCountry;
+    string DetectedCurrency;
     [HideInInspector]
     public bool isSandBox;
     Product inappPurchaseresult;
@@ -176,8 +176,8 @@ public partial class InAppDataManager : MonoBehaviour {
             return;
         }
 
-        DetectedCountry = UnityPurchaseManager.m_StoreController.products.all[0].metadata.isoCurrencyCode;
-        Singleton<DataManagerScript>.Instance.CountryCode = getCountryCodeFromCurrancyCode(DetectedCountry);
+        DetectedCurrency = UnityPurchaseManager.m_StoreController.products.all[0].metadata.isoCurrencyCode;
+        Singleton<DataManagerScript>.Instance.CountryCode = getCountryCodeFromCurrancyCode(DetectedCurrency);
         if (OnCountyCodeReceived != null)
         {
             OnCountyCodeReceived(Singleton<DataManagerScript>.Instance.CountryCode);
@@ -867,7 +867,7 @@ public partial class InAppDataManager : MonoBehaviour {
     public string getLanguageFromCurrancyCode()
     {
         string countryCodeFromPlugin = string.Empty;
-        switch (DetectedCountry)
+        switch (DetectedCurrency)
         {
             case "EUR":
                 break;
