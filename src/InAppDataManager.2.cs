@@ -866,73 +866,73 @@ public partial class InAppDataManager : MonoBehaviour {
 
     public string getLanguageFromCurrancyCode()
     {
-        string countryCodeFromPlugin = string.Empty;
+        string languageCode = string.Empty;
         switch (DetectedCurrency)
         {
             case "EUR":
                 break;
 
             case "CZK":
-                countryCodeFromPlugin = "CS";
+                languageCode = "CS";
                 break;
 
             case "DKK":
-                countryCodeFromPlugin = "DA";
+                languageCode = "DA";
                 break;
 
             case "HUF":
-                countryCodeFromPlugin = "HU";
+                languageCode = "HU";
                 break;
 
             case "IDR":
-                countryCodeFromPlugin = "IN";
+                languageCode = "IN";
                 break;
 
             case "JPY":
-                countryCodeFromPlugin = "JA";
+                languageCode = "JA";
                 break;
 
             case "KRW":
-                countryCodeFromPlugin = "KO";
+                languageCode = "KO";
                 break;
 
             case "MYR":
-                countryCodeFromPlugin = "MS";
+                languageCode = "MS";
                 break;
 
             case "NOK":
-                countryCodeFromPlugin = "NO";
+                languageCode = "NO";
                 break;
 
             case "PLN":
-                countryCodeFromPlugin = "PL";
+                languageCode = "PL";
                 break;
 
             case "RON":
-                countryCodeFromPlugin = "RO";
+                languageCode = "RO";
                 break;
 
             case "RUB":
-                countryCodeFromPlugin = "RU";
+                languageCode = "RU";
                 break;
 
             case "SEK":
-                countryCodeFromPlugin = "SV";
+                languageCode = "SV";
                 break;
 
             case "TRY":
-                countryCodeFromPlugin = "TR";
+                languageCode = "TR";
                 break;
 
             case "VND":
-                countryCodeFromPlugin = "VN";
+                languageCode = "VN";
                 break;
 
             case "CNY":
-                countryCodeFromPlugin = "ZHsi";
+                languageCode = "ZHsi";
                 break;
         }
-        return countryCodeFromPlugin;
+        return languageCode;
 
     }
 
