@@ -227,7 +227,7 @@ public partial class InAppDataManager : MonoBehaviour {
         string get_baseprice;
         string get_curruancy;
         int get_iscosumable;
-        int result_coin;
+        int result_id;
 
         string get_rewardtext;
         string get_inAppDescription;
@@ -245,10 +245,10 @@ public partial class InAppDataManager : MonoBehaviour {
 
             float result_baseprice = float.Parse(get_baseprice);
             get_iscosumable = 1;
-            result_coin = 1;
+            result_id = 1;
 
             int.TryParse(skudetail.Attribute("iscosumable").Value, out get_iscosumable);
-            int.TryParse(skudetail.Attribute("id").Value, out result_coin);
+            int.TryParse(skudetail.Attribute("id").Value, out result_id);
 
             get_rewardtext = skudetail.Attribute("rewardtext").Value;
             get_inAppDescription = skudetail.Attribute("description").Value;
@@ -270,7 +270,7 @@ public partial class InAppDataManager : MonoBehaviour {
                     }
                 }
             }
-            return new SkuData(get_sku, get_curruancy, get_price, get_iscosumable, result_coin, get_rewardtext, get_inAppDescription, get_purchasereward, get_baseprice, result_baseprice, offerDucount, get_actualprice);
+            return new SkuData(get_sku, get_curruancy, get_price, get_iscosumable, result_id, get_rewardtext, get_inAppDescription, get_purchasereward, get_baseprice, result_baseprice, offerDucount, get_actualprice);
         }
         else
         {
