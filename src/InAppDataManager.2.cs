@@ -200,9 +200,9 @@ public partial class InAppDataManager : MonoBehaviour {
         int count = 0;
         if (InAppData == null || InAppData.Count <= 0)
         {
-            List<XElement> InAppDabaTemp = xDoc_InAppData.Descendants("skudetail").ToList();
+            List<XElement> skuDetailElements = xDoc_InAppData.Descendants("skudetail").ToList();
 
-            foreach (XElement skudatadetail in InAppDabaTemp)
+            foreach (XElement skudatadetail in skuDetailElements)
             {
                 SkuData data = GetSKUOfferData(skudatadetail);
 
@@ -258,11 +258,11 @@ public partial class InAppDataManager : MonoBehaviour {
 
             if (skudetail.HasElements)
             {
-                foreach (XElement temp in skudetail.Elements("reward"))
+                foreach (XElement rewardElement in skudetail.Elements("reward"))
                 {
-                    string rewardtype = temp.Attribute("rewardtype").Value;
+                    string rewardtype = rewardElement.Attribute("rewardtype").Value;
                     int rewardvalue = 0;
-                    int.TryParse(temp.Attribute("reward").Value, out rewardvalue);
+                    int.TryParse(rewardElement.Attribute("reward").Value, out rewardvalue);
                     PurchaseRewards PurchaseReward = new PurchaseRewards(rewardtype, rewardvalue);
                     if (!get_purchasereward.Contains(PurchaseReward))
                     {
