@@ -859,9 +859,7 @@ public partial class InAppDataManager : MonoBehaviour {
 
     public string GetActualPriceFromDiscount(string inappPrice, string discountprice)
     {
-        string stractprice = inappPrice;
-
-        return stractprice;
+        return inappPrice;
     }
 
     public string getLanguageFromCurrancyCode()
