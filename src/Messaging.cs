@@ -362,10 +362,10 @@ public class Messaging : MonoBehaviour {
 		// The loaded prefab is cast straight to GameObject, so renaming the NotificationPopup_1
 		// resource breaks this call.
 		GameObject obj = (GameObject)Instantiate(Resources.Load("NotificationPopup_1"));
-		NotificationPopUp_1 _obj = obj.GetComponent<NotificationPopUp_1>();
-		_obj.fbID = data.fbID;
-		_obj.puzzleSelect = data.puzzleSelect;
-		_obj.puzzleMode = data.puzzleMode;
+		NotificationPopUp_1 popUp = obj.GetComponent<NotificationPopUp_1>();
+		popUp.fbID = data.fbID;
+		popUp.puzzleSelect = data.puzzleSelect;
+		popUp.puzzleMode = data.puzzleMode;
 		obj.name = "NotificationPopup_1";
 		obj.transform.SetParent(StackManager.Instance.UICanvas.transform);
 		obj.transform.localScale = Vector3.one;
