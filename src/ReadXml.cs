@@ -222,11 +222,11 @@ public class ReadXml : MonoBehaviour
                     // totalPiecesList below runs out of range.
                     GamePlay.Instance.totalRow = int.Parse(node.Attribute("NoOfRow").Value);
                     GamePlay.Instance.totalColumn = int.Parse(node.Attribute("NoOfColumn").Value);
-                    float bZoompointPortrait = float.Parse(node.Attribute("RatioVarPortrait").Value, CultureInfo.InvariantCulture);
-                    float bZoompointLandscape = float.Parse(node.Attribute("RatioVarLandscape").Value, CultureInfo.InvariantCulture);
+                    float ratioVarPortrait = float.Parse(node.Attribute("RatioVarPortrait").Value, CultureInfo.InvariantCulture);
+                    float ratioVarLandscape = float.Parse(node.Attribute("RatioVarLandscape").Value, CultureInfo.InvariantCulture);
                     // The ratio values are truncated to whole columns and rows, so 2.9 becomes 2.
-                    GamePlay.Instance.fixColumnShowPortrait = (int)bZoompointPortrait;
-                    GamePlay.Instance.fixRowShowLandscape = (int)bZoompointLandscape;
+                    GamePlay.Instance.fixColumnShowPortrait = (int)ratioVarPortrait;
+                    GamePlay.Instance.fixRowShowLandscape = (int)ratioVarLandscape;
                     string attributeValue = string.Empty;
                     attributeValue = node.Attribute("ColumnInsidePortrait").Value;
                     foreach (string str in attributeValue.Split(new char[] { ',' }))
