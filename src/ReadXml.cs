@@ -183,8 +183,8 @@ public class ReadXml : MonoBehaviour
         {
             // Each PartName node carries either a portrait or a landscape list; a node with both
             // adds only the portrait one.
-            List<XElement> puzzleorder = xdoc.Root.Descendants("PartName").ToList();
-            foreach (XElement node in puzzleorder)
+            List<XElement> partNameNodes = xdoc.Root.Descendants("PartName").ToList();
+            foreach (XElement node in partNameNodes)
             {
                 if (node.HasAttributes)
                 {
@@ -371,8 +371,8 @@ public class ReadXml : MonoBehaviour
             }
 
 
-            List<XElement> puzzleOrder = xdoc.Root.Descendants("PositionRange").ToList();
-            foreach (XElement node in puzzleOrder)
+            List<XElement> positionRangeNodes = xdoc.Root.Descendants("PositionRange").ToList();
+            foreach (XElement node in positionRangeNodes)
             {
                 if (node.HasAttributes)
                 {
