@@ -116,14 +116,14 @@ public class ReadXml : MonoBehaviour
         // entries made in totalPiecesList.
         Singleton<DataManagerScript>.Instance.puzzleSelect = PhotonSingleton<GameController>.Instance.TotalPuzzles;
         Singleton<DataManagerScript>.Instance.thisGameMode = PhotonSingleton<NetworkManager>.Instance.UserGameMode;
-        TextAsset filepath = null;
+        TextAsset variantFile = null;
         // Tries the variant file (count followed by LoadFileName) first and falls back to the
         // plain count file when it is absent.
         if (Singleton<DataManagerScript>.Instance.LoadFileName != string.Empty)
         {
-            filepath = Resources.Load<TextAsset>("Xmls/" + Singleton<DataManagerScript>.Instance.puzzleSelect.ToString() + string.Empty + Singleton<DataManagerScript>.Instance.LoadFileName);
+            variantFile = Resources.Load<TextAsset>("Xmls/" + Singleton<DataManagerScript>.Instance.puzzleSelect.ToString() + string.Empty + Singleton<DataManagerScript>.Instance.LoadFileName);
         }
-        if (filepath != null)
+        if (variantFile != null)
         {
             ReadDetailsXml("Xmls/" + Singleton<DataManagerScript>.Instance.puzzleSelect + string.Empty + Singleton<DataManagerScript>.Instance.LoadFileName);
         }
