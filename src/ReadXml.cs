@@ -425,9 +425,9 @@ public class ReadXml : MonoBehaviour
                     int tempColId = count % GamePlay.Instance.totalColumn;
                     int tempRowId = count / GamePlay.Instance.totalColumn;
 
-                    Sprite MaskSprites = null;
+                    Sprite maskSprite = null;
                     // Mask sprites are numbered from 1, following the file order of the nodes.
-                    MaskSprites = Resources.Load<Sprite>("Shapes/" + selectPuzzle + "/MaskTexture/" + (count + 1));
+                    maskSprite = Resources.Load<Sprite>("Shapes/" + selectPuzzle + "/MaskTexture/" + (count + 1));
 
                     if (Singleton<DataManagerScript>.Instance.piceFlip == 0)
                     {
@@ -452,8 +452,8 @@ public class ReadXml : MonoBehaviour
                         pice._DiffPosition = new Vector2(diffPosX, diffPosY);
                         pice._OriginalPosition = new Vector2(posX, posY);
                         pice._DummyPosition = new Vector2(posX, posY);
-                        pice._MaskSprite = MaskSprites;
-                        pice._BevalSprite = MaskSprites;
+                        pice._MaskSprite = maskSprite;
+                        pice._BevalSprite = maskSprite;
                         _PieceList[pice._RowId][pice._ColumnId] = pice;
 
                     }
@@ -481,8 +481,8 @@ public class ReadXml : MonoBehaviour
                         // position keeps the file value.
                         pice._DummyPosition = new Vector2(-posX, posY);
                         pice._DiffPosition = new Vector2(-diffPosX, diffPosY);
-                        pice._MaskSprite = MaskSprites;
-                        pice._BevalSprite = MaskSprites;
+                        pice._MaskSprite = maskSprite;
+                        pice._BevalSprite = maskSprite;
                         _PieceList[pice._RowId][pice._ColumnId] = pice;
                     }
                     else if (Singleton<DataManagerScript>.Instance.piceFlip == 2)
@@ -507,8 +507,8 @@ public class ReadXml : MonoBehaviour
                         pice._OriginalPosition = new Vector2(posX, posY);
                         pice._DummyPosition = new Vector2(posX, -posY);
                         pice._DiffPosition = new Vector2(diffPosX, -diffPosY);
-                        pice._MaskSprite = MaskSprites;
-                        pice._BevalSprite = MaskSprites;
+                        pice._MaskSprite = maskSprite;
+                        pice._BevalSprite = maskSprite;
                         _PieceList[pice._RowId][pice._ColumnId] = pice;
                     }
                     else if (Singleton<DataManagerScript>.Instance.piceFlip == 3)
@@ -533,8 +533,8 @@ public class ReadXml : MonoBehaviour
                         pice._OriginalPosition = new Vector2(posX, posY);
                         pice._DummyPosition = new Vector2(-posX, -posY);
                         pice._DiffPosition = new Vector2(-diffPosX, -diffPosY);
-                        pice._MaskSprite = MaskSprites;
-                        pice._BevalSprite = MaskSprites;
+                        pice._MaskSprite = maskSprite;
+                        pice._BevalSprite = maskSprite;
                         _PieceList[pice._RowId][pice._ColumnId] = pice;
                     }
                 }
