@@ -136,12 +136,12 @@ public class PointerManager : Singleton<PointerManager>, IDragHandler, IPointerD
                         }
                     }
                     else {
-                        int siblingPosition = int.Parse(pickObjRectTrans.name);
+                        int pieceIndex = int.Parse(pickObjRectTrans.name);
                         // _ConnectedPices is an underscore-separated list of piece names. A group
                         // needs at least two entries; a single entry falls through and no
                         // container is made.
-                        if (GamePlay.Instance.totalPiecesList[siblingPosition]._ConnectedPices.Length > 0) {					
-                            if (GamePlay.Instance.totalPiecesList[siblingPosition]._ConnectedPices.Split('_').Length > 1) {
+                        if (GamePlay.Instance.totalPiecesList[pieceIndex]._ConnectedPices.Length > 0) {					
+                            if (GamePlay.Instance.totalPiecesList[pieceIndex]._ConnectedPices.Split('_').Length > 1) {
                                 // The container is named "Temp" so later presses and
                                 // DestroyTempObject can find it by name under piceHolder.
                                 tempObject = new GameObject("Temp", typeof(RectTransform)).GetComponent<RectTransform>();
@@ -150,7 +150,7 @@ public class PointerManager : Singleton<PointerManager>, IDragHandler, IPointerD
                                 tempObject.localScale = Vector3.one;
                                 tempObject.position = pickObjRectTrans.position;
 
-                                List<string> connectedPieceslist = GamePlay.Instance.totalPiecesList[siblingPosition]._ConnectedPices.Split('_').ToList();
+                                List<string> connectedPieceslist = GamePlay.Instance.totalPiecesList[pieceIndex]._ConnectedPices.Split('_').ToList();
                                 // Sorting numerically keeps a stable draw order. For example,
                                 // "10_2_7" becomes 2, 7, 10, not 10, 2, 7.
                                 connectedPieceslist = connectedPieceslist.OrderBy(int.Parse).ToList();
@@ -171,9 +171,9 @@ public class PointerManager : Singleton<PointerManager>, IDragHandler, IPointerD
                             }
                         }
                         else {
-                            if (GamePlay.Instance.piceHolder.Find("Shadow_" + siblingPosition) != null) {
-                                GamePlay.Instance.ForRotationShadow(GamePlay.Instance.piceHolder.Find("Shadow_" + siblingPosition).GetComponent<Shadow>(), Constants.ShadowValue);
-                                GamePlay.Instance.piceHolder.Find("Shadow_" + siblingPosition).SetAsLastSibling();
+                            if (GamePlay.Instance.piceHolder.Find("Shadow_" + pieceIndex) != null) {
+                                GamePlay.Instance.ForRotationShadow(GamePlay.Instance.piceHolder.Find("Shadow_" + pieceIndex).GetComponent<Shadow>(), Constants.ShadowValue);
+                                GamePlay.Instance.piceHolder.Find("Shadow_" + pieceIndex).SetAsLastSibling();
                             }
 
                             // A single lifted piece and its shadow move to the end of the sibling
