@@ -488,7 +488,7 @@ public class PointerManager : Singleton<PointerManager>, IDragHandler, IPointerD
         }
     }
 
-    public void HandleOnOrientationChanged(ScreenOrientation obj) {
+    public void HandleOnOrientationChanged(ScreenOrientation orientation) {
         if (!GamePlay.Instance.gameComplete) {
             // When you open the settings panel, the pieces behind the panel tray to go to the middle of the screen. 
             // In order to avoid board pieces interference while tapping, we are fixing

@@ -32,11 +32,11 @@ public class setBevelBorder : MonoBehaviour
         OrientationDetector.OnOrientationChanged -= HandleOnOrientationChanged;
     }
 
-    public void HandleOnOrientationChanged(ScreenOrientation obj)
+    public void HandleOnOrientationChanged(ScreenOrientation orientation)
     {
         // Both landscape orientations take this branch; any other orientation gets the portrait
         // sprites.
-        if (obj == ScreenOrientation.LandscapeLeft || obj == ScreenOrientation.LandscapeRight)
+        if (orientation == ScreenOrientation.LandscapeLeft || orientation == ScreenOrientation.LandscapeRight)
         {
 
             // In this branch, piece counts of 176 or fewer hide the border; a count above 176 that
