@@ -425,7 +425,7 @@ public class GamePlayBGManager : MonoBehaviour
 
 							int bgID = int.Parse (bgContent.name.Split ('_') [1]);
 
-							int bg = backgroundDetails.FindIndex (o => o.backgroundId.TryParseInt (0) == bgID);
+							int indx = backgroundDetails.FindIndex (o => o.backgroundId.TryParseInt (0) == bgID);
 
 							PlayerPrefs.SetString ("GamePlayBackGround", "bg_" + bgID);
 							GamePlay.Instance.manageGameplayBackGround (PlayerPrefs.GetString ("GamePlayBackGround", "bg_1"));
@@ -440,7 +440,7 @@ public class GamePlayBGManager : MonoBehaviour
 								}
 							}
 
-							backgroundDetails [bg].isBackgroundInUse = true;
+							backgroundDetails [indx].isBackgroundInUse = true;
 							bgContent.transform.Find ("border_a").gameObject.SetActive (true);
 
 						});
