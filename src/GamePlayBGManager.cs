@@ -73,7 +73,7 @@ public class GamePlayBGManager : MonoBehaviour
 				// VIP entries never get a row from this loop, even when they are unlocked and
 				// listed.
 				if (!backgroundDetails [i].isBackgroundVIP && backgroundTemplate.transform.parent.Find ("bg" + (i + 1)) == null) {
-					GameObject bgContent = Instantiate (backgroundTemplate) as GameObject;
+					GameObject bgContent = Instantiate (backgroundTemplate);
 					bgContent.transform.SetParent (backgroundTemplate.transform.parent, false);
 					bgContent.transform.localScale = Vector3.one;
 
