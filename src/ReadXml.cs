@@ -555,86 +555,86 @@ public class ReadXml : MonoBehaviour
     {
         foreach (List<PiceDetails> pieceRow in _PieceList)
         {
-            foreach (PiceDetails pieces in pieceRow)
+            foreach (PiceDetails piece in pieceRow)
             {
-                if (pieces._RowId + 1 == Mathf.Clamp(pieces._RowId + 1, 0, GamePlay.Instance.totalRow - 1))
+                if (piece._RowId + 1 == Mathf.Clamp(piece._RowId + 1, 0, GamePlay.Instance.totalRow - 1))
                 {
-                    if (pieces._ColumnId - 1 == Mathf.Clamp(pieces._ColumnId - 1, 0, GamePlay.Instance.totalColumn - 1))
+                    if (piece._ColumnId - 1 == Mathf.Clamp(piece._ColumnId - 1, 0, GamePlay.Instance.totalColumn - 1))
                     {
-                        pieces.initLeftDownAdjacentPiece(_PieceList[pieces._RowId + 1][pieces._ColumnId - 1]);
+                        piece.initLeftDownAdjacentPiece(_PieceList[piece._RowId + 1][piece._ColumnId - 1]);
                     }
-                    if (pieces._ColumnId + 1 == Mathf.Clamp(pieces._ColumnId + 1, 0, GamePlay.Instance.totalColumn - 1))
+                    if (piece._ColumnId + 1 == Mathf.Clamp(piece._ColumnId + 1, 0, GamePlay.Instance.totalColumn - 1))
                     {
-                        pieces.initRightDownAdjacentPiece(_PieceList[pieces._RowId + 1][pieces._ColumnId + 1]);
+                        piece.initRightDownAdjacentPiece(_PieceList[piece._RowId + 1][piece._ColumnId + 1]);
                     }
                 }
 
-                if (pieces._RowId - 1 == Mathf.Clamp(pieces._RowId - 1, 0, GamePlay.Instance.totalRow - 1))
+                if (piece._RowId - 1 == Mathf.Clamp(piece._RowId - 1, 0, GamePlay.Instance.totalRow - 1))
                 {
-                    if (pieces._ColumnId - 1 == Mathf.Clamp(pieces._ColumnId - 1, 0, GamePlay.Instance.totalColumn - 1))
+                    if (piece._ColumnId - 1 == Mathf.Clamp(piece._ColumnId - 1, 0, GamePlay.Instance.totalColumn - 1))
                     {
-                        pieces.initLeftUpperAdjacentPiece(_PieceList[pieces._RowId - 1][pieces._ColumnId - 1]);
+                        piece.initLeftUpperAdjacentPiece(_PieceList[piece._RowId - 1][piece._ColumnId - 1]);
                     }
 
-                    if (pieces._ColumnId + 1 == Mathf.Clamp(pieces._ColumnId + 1, 0, GamePlay.Instance.totalColumn - 1))
+                    if (piece._ColumnId + 1 == Mathf.Clamp(piece._ColumnId + 1, 0, GamePlay.Instance.totalColumn - 1))
                     {
-                        pieces.initRightUpperAdjacentPiece(_PieceList[pieces._RowId - 1][pieces._ColumnId + 1]);
+                        piece.initRightUpperAdjacentPiece(_PieceList[piece._RowId - 1][piece._ColumnId + 1]);
                     }
                 }
 
                 // The first and last columns are handled as cases of their own; a grid with one
                 // column gets no left or right links.
-                if (pieces._ColumnId == 0)
+                if (piece._ColumnId == 0)
                 {
-                    if (pieces._ColumnId + 1 == Mathf.Clamp(pieces._ColumnId + 1, 0, GamePlay.Instance.totalColumn - 1))
+                    if (piece._ColumnId + 1 == Mathf.Clamp(piece._ColumnId + 1, 0, GamePlay.Instance.totalColumn - 1))
                     {
-                        pieces.initRightAdjacentPiece(_PieceList[pieces._RowId][pieces._ColumnId + 1]);
+                        piece.initRightAdjacentPiece(_PieceList[piece._RowId][piece._ColumnId + 1]);
                     }
                 }
-                else if (pieces._ColumnId == GamePlay.Instance.totalColumn - 1)
+                else if (piece._ColumnId == GamePlay.Instance.totalColumn - 1)
                 {
-                    if (pieces._ColumnId - 1 == Mathf.Clamp(pieces._ColumnId - 1, 0, GamePlay.Instance.totalColumn - 1))
+                    if (piece._ColumnId - 1 == Mathf.Clamp(piece._ColumnId - 1, 0, GamePlay.Instance.totalColumn - 1))
                     {
-                        pieces.initLeftAdjacentPiece(_PieceList[pieces._RowId][pieces._ColumnId - 1]);
-                    }
-                }
-                else
-                {
-                    if (pieces._ColumnId - 1 == Mathf.Clamp(pieces._ColumnId - 1, 0, GamePlay.Instance.totalColumn - 1))
-                    {
-                        pieces.initLeftAdjacentPiece(_PieceList[pieces._RowId][pieces._ColumnId - 1]);
-                    }
-
-                    if (pieces._ColumnId + 1 == Mathf.Clamp(pieces._ColumnId + 1, 0, GamePlay.Instance.totalColumn - 1))
-                    {
-                        pieces.initRightAdjacentPiece(_PieceList[pieces._RowId][pieces._ColumnId + 1]);
-                    }
-                }
-
-                if (pieces._RowId == 0)
-                {
-                    if (pieces._RowId + 1 == Mathf.Clamp(pieces._RowId + 1, 0, GamePlay.Instance.totalRow - 1))
-                    {
-                        pieces.initDownAdjacentPiece(_PieceList[pieces._RowId + 1][pieces._ColumnId]);
-                    }
-                }
-                else if (pieces._RowId == GamePlay.Instance.totalRow - 1)
-                {
-                    if (pieces._RowId - 1 == Mathf.Clamp(pieces._RowId - 1, 0, GamePlay.Instance.totalRow - 1))
-                    {
-                        pieces.initUpAdjacentPiece(_PieceList[pieces._RowId - 1][pieces._ColumnId]);
+                        piece.initLeftAdjacentPiece(_PieceList[piece._RowId][piece._ColumnId - 1]);
                     }
                 }
                 else
                 {
-                    if (pieces._RowId + 1 == Mathf.Clamp(pieces._RowId + 1, 0, GamePlay.Instance.totalRow - 1))
+                    if (piece._ColumnId - 1 == Mathf.Clamp(piece._ColumnId - 1, 0, GamePlay.Instance.totalColumn - 1))
                     {
-                        pieces.initDownAdjacentPiece(_PieceList[pieces._RowId + 1][pieces._ColumnId]);
+                        piece.initLeftAdjacentPiece(_PieceList[piece._RowId][piece._ColumnId - 1]);
                     }
 
-                    if (pieces._RowId - 1 == Mathf.Clamp(pieces._RowId - 1, 0, GamePlay.Instance.totalRow - 1))
+                    if (piece._ColumnId + 1 == Mathf.Clamp(piece._ColumnId + 1, 0, GamePlay.Instance.totalColumn - 1))
                     {
-                        pieces.initUpAdjacentPiece(_PieceList[pieces._RowId - 1][pieces._ColumnId]);
+                        piece.initRightAdjacentPiece(_PieceList[piece._RowId][piece._ColumnId + 1]);
+                    }
+                }
+
+                if (piece._RowId == 0)
+                {
+                    if (piece._RowId + 1 == Mathf.Clamp(piece._RowId + 1, 0, GamePlay.Instance.totalRow - 1))
+                    {
+                        piece.initDownAdjacentPiece(_PieceList[piece._RowId + 1][piece._ColumnId]);
+                    }
+                }
+                else if (piece._RowId == GamePlay.Instance.totalRow - 1)
+                {
+                    if (piece._RowId - 1 == Mathf.Clamp(piece._RowId - 1, 0, GamePlay.Instance.totalRow - 1))
+                    {
+                        piece.initUpAdjacentPiece(_PieceList[piece._RowId - 1][piece._ColumnId]);
+                    }
+                }
+                else
+                {
+                    if (piece._RowId + 1 == Mathf.Clamp(piece._RowId + 1, 0, GamePlay.Instance.totalRow - 1))
+                    {
+                        piece.initDownAdjacentPiece(_PieceList[piece._RowId + 1][piece._ColumnId]);
+                    }
+
+                    if (piece._RowId - 1 == Mathf.Clamp(piece._RowId - 1, 0, GamePlay.Instance.totalRow - 1))
+                    {
+                        piece.initUpAdjacentPiece(_PieceList[piece._RowId - 1][piece._ColumnId]);
                     }
                 }
             }
