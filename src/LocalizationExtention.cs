@@ -20,7 +20,7 @@ public static class LocalizationExtention
 		// The ID is recorded on LocaleText_uGUI only when the lookup succeeds.
 		if (! txtNewValue.Equals(string.Empty)) 
 		{
-			LocaleText_uGUI localeTxt = _txt.GetComponent<LocaleText_uGUI>() as LocaleText_uGUI;
+			LocaleText_uGUI localeTxt = _txt.GetComponent<LocaleText_uGUI>();
 			if (localeTxt != null) {
 				localeTxt.txtID = _txtID;
 			}
@@ -37,7 +37,7 @@ public static class LocalizationExtention
 
 		if (! txtNewValue.Equals(string.Empty)) 
 		{
-			LocaleText_uGUI localeTxt = _txt.GetComponent<LocaleText_uGUI>() as LocaleText_uGUI;
+			LocaleText_uGUI localeTxt = _txt.GetComponent<LocaleText_uGUI>();
 			if (localeTxt != null) {
 				localeTxt.txtID = _txtID;
 			}
@@ -65,7 +65,7 @@ public static class LocalizationExtention
 		
 		if (! txtNewValue.Equals(string.Empty)) 
 		{
-			LocaleText_uGUI localeTxt = _txt.GetComponent<LocaleText_uGUI>() as LocaleText_uGUI;
+			LocaleText_uGUI localeTxt = _txt.GetComponent<LocaleText_uGUI>();
 			if (localeTxt != null) {
 				localeTxt.txtID = _txtID;
 			}
@@ -81,7 +81,7 @@ public static class LocalizationExtention
 
 		if (! txtNewValue.Equals(string.Empty)) 
 		{
-			LocaleText_uGUI localeTxt = _txt.GetComponent<LocaleText_uGUI>() as LocaleText_uGUI;
+			LocaleText_uGUI localeTxt = _txt.GetComponent<LocaleText_uGUI>();
 			if (localeTxt != null) {
 				localeTxt.txtID = _txtID;
 			}
