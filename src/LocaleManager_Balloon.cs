@@ -104,9 +104,8 @@ public class LocaleManager_Balloon : MonoBehaviour
     // CHANGE LANGUAGE
     public void ChangeLocale(Locales locale)
     {
-        int LocaleInt = (int)locale;
-        PlayerPrefs.SetInt("LastSelectedLanguage", LocaleInt);
-        currentLocale = (Locales)LocaleInt;
+        PlayerPrefs.SetInt("LastSelectedLanguage", (int)locale);
+        currentLocale = locale;
         currentLocaleScale = (LocaleTextScales)Enum.Parse(typeof(LocaleTextScales), locale.ToString());
         this.xDocLocale = XDocument.Parse(Resources.Load("Locales/Strings-" + locale.ToString().ToUpper()).ToString());
 
