@@ -32,50 +32,50 @@ public class LevelTournament_Intro : MonoBehaviour
             {
                 // Reward prefabs are matched by GameObject name against the reward id text;
                 // rewards with no matching child are skipped.
-                int fCounter = RewardContainer.FindIndex(f => f.name == rewards[i].rewardId.ToString());
-                if (fCounter > -1)
+                int rewardIndex = RewardContainer.FindIndex(f => f.name == rewards[i].rewardId.ToString());
+                if (rewardIndex > -1)
                 {
-                    if (RewardContainer[fCounter].name == "coin")
+                    if (RewardContainer[rewardIndex].name == "coin")
                     {
                         // In Level_15 tournaments, rewards tied to a specific level are drawn on
                         // the progress track instead of this list.
                         if (rewards[i].rewardLevel == 0 || CurrentActiveType != TournamentTypes.Level_15)
                         {
-                            RewardContainer[fCounter].SetActive(true);
-                            RewardContainer[fCounter].transform.Find("txt-count").GetComponent<Text>().text = Singleton<LocaleManager>.Instance.GetFormattedTextFromID("txt_coins", new TextFormation("###", rewards[i].rewardValue.ToString()));
+                            RewardContainer[rewardIndex].SetActive(true);
+                            RewardContainer[rewardIndex].transform.Find("txt-count").GetComponent<Text>().text = Singleton<LocaleManager>.Instance.GetFormattedTextFromID("txt_coins", new TextFormation("###", rewards[i].rewardValue.ToString()));
                         }
                     }
-                    else if (RewardContainer[fCounter].name == "ticket")
+                    else if (RewardContainer[rewardIndex].name == "ticket")
                     {
                         if (rewards[i].rewardLevel == 0 || CurrentActiveType != TournamentTypes.Level_15)
                         {
-                            RewardContainer[fCounter].SetActive(true);
-                            RewardContainer[fCounter].transform.Find("txt-count").GetComponent<Text>().text = Singleton<LocaleManager>.Instance.GetFormattedTextFromID("txt_tickets", new TextFormation("###", rewards[i].rewardValue.ToString()));
+                            RewardContainer[rewardIndex].SetActive(true);
+                            RewardContainer[rewardIndex].transform.Find("txt-count").GetComponent<Text>().text = Singleton<LocaleManager>.Instance.GetFormattedTextFromID("txt_tickets", new TextFormation("###", rewards[i].rewardValue.ToString()));
                         }
                     }
-                    else if (RewardContainer[fCounter].name == "xp")
+                    else if (RewardContainer[rewardIndex].name == "xp")
                     {
                         if (rewards[i].rewardLevel == 0 || CurrentActiveType != TournamentTypes.Level_15)
                         {
-                            RewardContainer[fCounter].SetActive(true);
-                            RewardContainer[fCounter].transform.Find("txt-count").GetComponent<Text>().text = "+" + rewards[i].rewardValue.ToString();
+                            RewardContainer[rewardIndex].SetActive(true);
+                            RewardContainer[rewardIndex].transform.Find("txt-count").GetComponent<Text>().text = "+" + rewards[i].rewardValue.ToString();
                         }
                     }
-                    else if (RewardContainer[fCounter].name == "morecoins")
+                    else if (RewardContainer[rewardIndex].name == "morecoins")
                     {
                         if (rewards[i].rewardLevel == 0 || CurrentActiveType != TournamentTypes.Level_15)
                         {
-                            RewardContainer[fCounter].SetActive(true);
+                            RewardContainer[rewardIndex].SetActive(true);
                             // rewardValue holds "amount@hours"; e.g. "500@2" shows 500 bonus coins
                             // and "2 hr". A value without '@' throws on index 1.
                             string[] hourlyCoins = rewards[i].rewardValue.ToString().Split('@');
-                            RewardContainer[fCounter].transform.Find("txt-count").GetComponent<Text>().text = Singleton<LocaleManager>.Instance.GetFormattedTextFromID("txtCoinBonus", new TextFormation("###", hourlyCoins[0].ToString()));
-                            RewardContainer[fCounter].transform.Find("gift/txt-hr").GetComponent<Text>().text = hourlyCoins[1].ToString() + " hr";
+                            RewardContainer[rewardIndex].transform.Find("txt-count").GetComponent<Text>().text = Singleton<LocaleManager>.Instance.GetFormattedTextFromID("txtCoinBonus", new TextFormation("###", hourlyCoins[0].ToString()));
+                            RewardContainer[rewardIndex].transform.Find("gift/txt-hr").GetComponent<Text>().text = hourlyCoins[1].ToString() + " hr";
                         }
                     }
                     // Moving each shown reward to the end makes the display order follow the
                     // rewards list.
-                    RewardContainer[fCounter].transform.SetAsLastSibling();
+                    RewardContainer[rewardIndex].transform.SetAsLastSibling();
                 }
             }
             //Calculate Tournament Levels.
