@@ -127,8 +127,8 @@ public class LevelTournament_Intro : MonoBehaviour
 
             // When it returns true, input pauses for 0.5 s and the loss screen may follow after
             // the same delay.
-            bool isWinResetRevert = Singleton<LevelTournamentManager>.Instance.ResetProgressTournamentLevels();
-            if (isWinResetRevert)
+            bool wasProgressReset = Singleton<LevelTournamentManager>.Instance.ResetProgressTournamentLevels();
+            if (wasProgressReset)
             {
                 Singleton<LannoLin.Controllers.InputController>.Instance.DisableInputForDelay(0.5f);
                 Invoke("ShowLossScreenWhenAppRemovedWhilePlaying", 0.5f);
@@ -174,12 +174,12 @@ public class LevelTournament_Intro : MonoBehaviour
             StackManager.Instance.SpawnUIScreen("LevelTournament_Loss", false);
         }
     }
-    void SetLevelReward(GameRewardType type, int levelNo, bool flag)
+    void SetLevelReward(GameRewardType type, int levelNo, bool showBoth)
     {
         // Loads the "LevelReward" prefab from Resources and parents it under the node "Level-N"
         // for that level number.
         GameObject go = (GameObject)Instantiate(Resources.Load("LevelReward"));
-        if (flag)
+        if (showBoth)
         {
             go.transform.Find("both").gameObject.SetActive(true);
         }
