@@ -225,9 +225,9 @@ namespace LannoLin.Controllers
             // Diagonal size in inches, width and height in pixels divided by dpi. Screen.dpi can
             // be 0 when unknown, which gives Infinity or NaN; both fail the test below, so the
             // device counts as a tablet.
-            float display = Mathf.Sqrt(height * height + width * width);
+            float diagonalInches = Mathf.Sqrt(height * height + width * width);
 
-            if (display < 6.5f)
+            if (diagonalInches < 6.5f)
             {
                 _isPhone = true;
             }
