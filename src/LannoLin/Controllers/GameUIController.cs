@@ -131,8 +131,7 @@ namespace LannoLin.Controllers
         {
             // Seconds since the Unix epoch, cut to int; this overflows after about 2.1 billion
             // seconds.
-            int currentTimeStamp = (int)(System.DateTime.UtcNow.Subtract(new System.DateTime(1970, 1, 1))).TotalSeconds;
-            return currentTimeStamp;
+            return (int)(System.DateTime.UtcNow.Subtract(new System.DateTime(1970, 1, 1))).TotalSeconds;
         }
 
         private void SetNotification()
