@@ -38,7 +38,7 @@ namespace LannoLin.Controllers
                     Destroy(PopScreeen());
                 }
             }
-            GameObject screen = (GameObject)Instantiate(Resources.Load<GameObject>(name));
+            GameObject screen = Instantiate(Resources.Load<GameObject>(name));
             screen.name = name;
             screen.transform.SetParent(UICanvas.transform, false);
             if (addToTop)
