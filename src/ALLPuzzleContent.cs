@@ -106,10 +106,10 @@ public class ALLPuzzleContent : MonoBehaviour
                 newPhoto.Find("txt-image-name").GetComponent<Text>().text = DiscoveryLocalization.GetLocalizedText(Data.CategoryName, Singleton<LocaleManager>.Instance.currentLocale.languageLocale);
                 if (newPhoto.GetComponent<AllPuzzleCheckobjVisible>() != null)
                 {
-                    AllPuzzleCheckobjVisible temp = newPhoto.GetComponent<AllPuzzleCheckobjVisible>();
-                    temp.CatagaryId = Data.CategoryId;
-                    temp.CatagaryName = Data.CategoryName;
-                    temp.Photoid = Data.PhotoId;
+                    AllPuzzleCheckobjVisible tileLoader = newPhoto.GetComponent<AllPuzzleCheckobjVisible>();
+                    tileLoader.CatagaryId = Data.CategoryId;
+                    tileLoader.CatagaryName = Data.CategoryName;
+                    tileLoader.Photoid = Data.PhotoId;
                 }
                 if (newPhoto.GetComponent<ImageDetails>() != null)
                 {
