@@ -14,7 +14,7 @@ public class ALLPuzzleContent : MonoBehaviour
     public Sprite photoImage;
     [SerializeField]
     private GameObject Loading;
-    private float AllPuzzleContentValue;
+    private float topOffset;
     void Awake()
     {
         if (Instance == null)
@@ -31,7 +31,7 @@ public class ALLPuzzleContent : MonoBehaviour
     {
         // The top offset is re-read on every enable. This relies on OnDisable restoring it,
         // otherwise the 104-unit shift would accumulate.
-        AllPuzzleContentValue = transform.GetComponent<RectTransform>().offsetMax.y;
+        topOffset = transform.GetComponent<RectTransform>().offsetMax.y;
         LocaleManager.OnLocaleChangedEvent += LocaleManager_OnLocaleChangedEvent;
         if (!UserProfile.Instance.isInternetAvailable())
         {
@@ -46,7 +46,7 @@ public class ALLPuzzleContent : MonoBehaviour
             Debug.LogError("Yes==" + transform.GetComponent<RectTransform>().offsetMax.y);
             // While offline, lowers the top edge by 104 units to make room for the NoInternet
             // object. Example: offsetMax.y -20 becomes -124.
-            transform.GetComponent<RectTransform>().offsetMax = new Vector2(0f, AllPuzzleContentValue - 104f);
+            transform.GetComponent<RectTransform>().offsetMax = new Vector2(0f, topOffset - 104f);
         }
         else
         {
@@ -58,7 +58,7 @@ public class ALLPuzzleContent : MonoBehaviour
                 }
             }
             DiscoveryScreen.Instance.NoInternet.gameObject.SetActive(false);
-            transform.GetComponent<RectTransform>().offsetMax = new Vector2(0f, AllPuzzleContentValue);
+            transform.GetComponent<RectTransform>().offsetMax = new Vector2(0f, topOffset);
         }
         // Applies the current language right away, because the event fires only when the locale
         // changes.
@@ -69,7 +69,7 @@ public class ALLPuzzleContent : MonoBehaviour
     {
         LocaleManager.OnLocaleChangedEvent -= LocaleManager_OnLocaleChangedEvent;
         DiscoveryScreenManager.Instance.CheckIfDowmnloadContentFalse();
-        transform.GetComponent<RectTransform>().offsetMax = new Vector2(0f, AllPuzzleContentValue);
+        transform.GetComponent<RectTransform>().offsetMax = new Vector2(0f, topOffset);
     }
 
     private void LocaleManager_OnLocaleChangedEvent(Locale obj)
