@@ -72,7 +72,7 @@ public class ALLPuzzleContent : MonoBehaviour
         transform.GetComponent<RectTransform>().offsetMax = new Vector2(0f, topOffset);
     }
 
-    private void LocaleManager_OnLocaleChangedEvent(Locale obj)
+    private void LocaleManager_OnLocaleChangedEvent(Locale locale)
     {
         foreach (DiscoveryCategory category in DiscoveryScreenManager.Instance.discoveryAllCategoryList)
         {
@@ -80,7 +80,7 @@ public class ALLPuzzleContent : MonoBehaviour
             Transform newPhoto = PhotoContent.Find(category.CategoryId);
             if (newPhoto != null)
             {
-                newPhoto.Find("txt-image-name").GetComponent<Text>().text = DiscoveryLocalization.GetLocalizedText(category.CategoryName, obj.languageLocale);
+                newPhoto.Find("txt-image-name").GetComponent<Text>().text = DiscoveryLocalization.GetLocalizedText(category.CategoryName, locale.languageLocale);
             }
         }
     }
