@@ -28,13 +28,13 @@ public class AdBanner_Multiplayer : MonoBehaviour
 		OnOrientationChanged(Singleton<OrientationDetector>.Instance.currentOrientation);
 	}
 	
-	private void OnOrientationChanged(ScreenOrientation obj)
+	private void OnOrientationChanged(ScreenOrientation orientation)
 	{
 		// Panel is adjusted only when this stored value equals 2, the mode is not Adventure and
 		// puzzleSelect is at most 35; otherwise events are ignored.
 		if (PlayerPrefs.GetInt("ChestBoxHelp_mainmenu", -1) == 2 && Singleton<DataManagerScript>.Instance.thisGameMode != GameMode.Adventure && Singleton<DataManagerScript>.Instance.puzzleSelect <= 35)
 		{
-			if (obj == ScreenOrientation.LandscapeLeft)
+			if (orientation == ScreenOrientation.LandscapeLeft)
 				ResetPosition();
 			else
 				SetPosition();
