@@ -11,7 +11,7 @@ using UnityEngine.UI;
 public class AllPuzzleCheckobjVisible : MonoBehaviour
 {
     private bool IsScrollEnd;
-    private bool IsBecameVisibleCalled;
+    private bool isVisible;
     public string CatagaryName;
     public string ImageName;
     public string Photoid;
@@ -23,11 +23,11 @@ public class AllPuzzleCheckobjVisible : MonoBehaviour
     }
     void OnBecameInvisible()
     {
-        IsBecameVisibleCalled = false;
+        isVisible = false;
     }
     void OnBecameVisible()
     {
-        IsBecameVisibleCalled = true;
+        isVisible = true;
         StartCoroutine("CallRequestForDownloadImage");
     }
     IEnumerator CallRequestForDownloadImage()
@@ -41,7 +41,7 @@ public class AllPuzzleCheckobjVisible : MonoBehaviour
             // while scrolling start no load.
             float time = Time.realtimeSinceStartup + 0.3f;
             yield return new WaitUntil(() => IsScrollEnd || time <= Time.realtimeSinceStartup);
-            if (IsBecameVisibleCalled)
+            if (isVisible)
             {
                 // An existing thumbnail folder selects the local cache. A missing file inside it
                 // still falls back to a bucket download.
