@@ -51,7 +51,7 @@ public class CameraManager
     {
         Texture2D camTex = null;
 
-        NativeCamera.Permission NativePermission = NativeCamera.TakePicture((path) =>
+        NativeCamera.TakePicture((path) =>
         {
             if (path != null)
             {

@@ -17,8 +17,7 @@ public class DisSpecialBg : MonoBehaviour
 
     public void SetDataOfBg()
     {
-        int keyIndex = -1;
-        keyIndex = DiscoveryScreenManager.Instance.DiscoveryCountryCategoryList.FindIndex(x => x.CategoryId == CategoryId);
+        int keyIndex = DiscoveryScreenManager.Instance.DiscoveryCountryCategoryList.FindIndex(x => x.CategoryId == CategoryId);
         DateTime CategoryUpdateTime;
         // A missing category or empty date falls back to a fixed time. DateTime.Parse throws on a
         // non-empty date it cannot read.

@@ -65,7 +65,6 @@ public class VungleController : Singleton<VungleController>
 
     public bool isAdAvailable(AdPlacement adFrom)
     {
-        bool result = false;
-        return result;
+        return false;
     }
 }
